@@ -2,6 +2,7 @@ using BelveVo.Controller.SynoRiaService;
 using BelveVo.Controller.FileSystem;
 using BelveVo.Controller.SyncService;
 using BelveVo.Controller.Settings;
+using Properties = SkyPath.Properties;
 
 namespace BelveVo.Controller
 {
@@ -86,8 +87,8 @@ namespace BelveVo.Controller
 			get
 			{
 				return Preferences.IsSSLEnabled ?
-					Properties.Resources.BelveVoHTTPS :
-					Properties.Resources.BelveVoHTTP;
+					Properties.Resources.SkyPathHTTPS :
+					Properties.Resources.SkyPathHTTP;
 			}
 		}
 

@@ -10,7 +10,7 @@ using BelveVo.Controller.SynoRiaService;
 using BelveVo.Controller.Logger;
 using BelveVo.Controller.Events;
 using SkyPath.Properties;
-using SkyPath.Services;
+using static BelveVo.Controller.Services;
 using BelveVo.View;
 
 namespace BelveVo.Controller
@@ -217,7 +217,7 @@ namespace BelveVo.Controller
 
 		private void OnTrayIconShowUploaderClick(object sender, EventArgs e)
 		{
-			Uploader.Show();
+			Services.Uploader.Show();
 		}
 
 		private void OnTrayIconPauseClick(object sender, EventArgs e)

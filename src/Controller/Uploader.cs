@@ -11,7 +11,7 @@ using BelveVo.Controller.FileSystem;
 using BelveVo.Controller.SynoRiaService;
 using BelveVo.View.Uploader;
 using BelveVo.Controller.Settings;
-using BelveVo.Controller.Graphics;
+using SkyPath;
 using SkyPath.Properties;
 using BelveVo.Database;
 

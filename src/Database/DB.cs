@@ -1,6 +1,8 @@
 using BelveVo.Controller.Logger;
 using BelveVo.Controller.Settings;
+using SkyPath;
 using SkyPath.SkypathDataSetTableAdapters;
+using SkypathDataSetTableAdapters = SkyPath.SkypathDataSetTableAdapters;
 using System;
 using System.Data;
 using System.Data.SQLite;

@@ -70,7 +70,7 @@ namespace BelveVo.View
             // pictureBox2
             // 
             this.pictureBox2.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox2.Image = global::BelveVo.Properties.Resources.Belvevo_Account_Setup_FontLogo;
+            this.pictureBox2.Image = global::SkyPath.Properties.Resources.Belvevo_Account_Setup_FontLogo;
             this.pictureBox2.Location = new System.Drawing.Point(111, 143);
             this.pictureBox2.Name = "pictureBox2";
             this.pictureBox2.Size = new System.Drawing.Size(210, 58);
@@ -81,7 +81,7 @@ namespace BelveVo.View
             // pictureBox3
             // 
             this.pictureBox3.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox3.BackgroundImage = global::BelveVo.Properties.Resources.Belvevo_Account_Setup_Icon;
+            this.pictureBox3.BackgroundImage = global::SkyPath.Properties.Resources.Belvevo_Account_Setup_Icon;
             this.pictureBox3.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
             this.pictureBox3.ErrorImage = null;
             this.pictureBox3.InitialImage = null;

@@ -3,8 +3,8 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using BelveVo.Controller.FileSystem;
-using BelveVo.Controller.Program;
-using BelveVo.Controller.Services;
+using static BelveVo.Controller.Program;
+using static BelveVo.Controller.Services;
 
 namespace BelveVo.View
 {

@@ -5,8 +5,9 @@ using System.Timers;
 using BelveVo.Controller.Events;
 using BelveVo.Controller.Logger;
 using BelveVo.Database;
+using SkyPath;
 using SkyPath.Properties;
-using SkyPath.Services;
+using static BelveVo.Controller.Services;
 using BelveVo.View;
 
 namespace BelveVo.Controller.FileSystem
@@ -43,6 +44,7 @@ namespace BelveVo.Controller.FileSystem
         private List<string> _filter;
         private string skyPathName;
         private string ak;
+        private DateTime _lastCreated;
 
         public FileSystemMonitor()
         {
@@ -118,7 +120,7 @@ namespace BelveVo.Controller.FileSystem
             {
                 FileManager.IsEnabled = false;
                 SyncManager.SyncStop();
-                new SkyPathFolderMissing().ShowDialog();
+                new BelveVoFolderMissing().ShowDialog();
             }
             
             // Files and folders use separate watchers with different NotifyFilter values, so a
@@ -281,7 +283,7 @@ namespace BelveVo.Controller.FileSystem
                 Boolean foldersWatcher = sender == _foldersWatcher;
                 _logger.info("Created " + (foldersWatcher ? "folder = " : "file = ") + e.FullPath);
 
-                if (!IsAllowedFileOrFolder(e.FullPath))
+                if (!IsAllowedFileOrFolder(e.FullPath, foldersWatcher))
                 {
                     _logger.info("Creation ignoring!!!");
                     return;
@@ -395,6 +397,7 @@ namespace BelveVo.Controller.FileSystem
                     IFileSystemObject newItem = FileSystemObject.CreateFileObject(FileManager.GetRelativePathFromFull(e.FullPath), foldersWatcher, 0);
                     
                     _createdCollection.Add(newItem);
+                    _lastCreated = DateTime.Now;
 
                     _createdTimer.Enabled = true;
                     ImageService.NewFilesPending = true;
@@ -462,7 +465,7 @@ namespace BelveVo.Controller.FileSystem
             lock (_createdCollection) lock (_renamedCollection) lock (_deletedCollection)
                 {
                     _logger.info("Deleted = " + e.FullPath);
-                    if (!IsAllowedFileOrFolder(e.FullPath))
+                    if (!IsAllowedFileOrFolder(e.FullPath, sender == _foldersWatcher))
                     {
                         _logger.info("Delete ignoring!!!");
                         return;
@@ -470,6 +473,21 @@ namespace BelveVo.Controller.FileSystem
 
                     Boolean foldersWatcher = sender == _foldersWatcher;
                     String relativePath = FileManager.GetRelativePathFromFull(e.FullPath);
+
+                    // Mono reports a move as a create and a delete, in either order (a delete first
+                    // is met in OnFileSystemCreated). A delete of a known file within a second of the
+                    // create of one with the same name is turned into a rename, so the image is not
+                    // removed and uploaded again.
+                    String fileName = Path.GetFileName(relativePath);
+                    IFileSystemObject movedTo = foldersWatcher || (DateTime.Now - _lastCreated).TotalSeconds >= 1 ? null
+                        : _createdCollection.Find(x => x.Type == FileObjectType.File && x.PathName != relativePath && Path.GetFileName(x.PathName) == fileName);
+                    if (movedTo != null && (DB.FindImageByRelativePath(relativePath, true) != null || _renamedCollection.Exists(x => x.PathName == relativePath)))
+                    {
+                        _createdCollection.Remove(movedTo);
+                        ImageService.NewFilesPending = _createdCollection.Count > 0;
+                        OnFileSystemRenamed(sender, new RenamedEventArgs(WatcherChangeTypes.Renamed, Folder, movedTo.PathName, relativePath));
+                        return;
+                    }
 
                     // An item that is deleted before it was uploaded is added to toDelete, and the
                     // created tick then drops its create; the delete is still queued in case the
@@ -497,7 +515,7 @@ namespace BelveVo.Controller.FileSystem
             FileManager.IsEnabled = false;
             SyncManager.SyncStop();
             
-            new SkyPathFolderMissing().ShowDialog();
+            new BelveVoFolderMissing().ShowDialog();
         }
 
         private void OnSkyPathRenamed(object sender, RenamedEventArgs e)
@@ -508,7 +526,7 @@ namespace BelveVo.Controller.FileSystem
             FileManager.IsEnabled = false;
             SyncManager.SyncStop();
             
-            new SkyPathFolderMissing().ShowDialog();
+            new BelveVoFolderMissing().ShowDialog();
         }
 
         /// <summary>
@@ -547,7 +565,7 @@ namespace BelveVo.Controller.FileSystem
                     // content.
                     foreach (IFileSystemObject item in _createdCollection)
                     {
-                        String[] nameParts = item.PathName.Split('\\');
+                        String[] nameParts = item.PathName.Split(Path.DirectorySeparatorChar);
                         // A single path part means the item is directly in the synced folder and
                         // has no parent to wait for.
                         if (nameParts.Length == 1)
@@ -603,7 +621,7 @@ namespace BelveVo.Controller.FileSystem
                     // tick, in the same way as creates.
                     foreach (IFileSystemObject item in _renamedCollection)
                     {
-                        String[] nameParts = item.PathName.Split('\\');
+                        String[] nameParts = item.PathName.Split(Path.DirectorySeparatorChar);
                         if (nameParts.Length == 1)
                         {
                             selectedForRename.Add(item);
@@ -648,9 +666,13 @@ namespace BelveVo.Controller.FileSystem
             return true;
         }
 
-        internal Boolean IsAllowedFileOrFolder(String file)
+        /// <summary>
+        /// The watcher tells which test applies: a deleted path can no longer be looked at, and a
+        /// file directly in the synced folder would pass the folder test.
+        /// </summary>
+        internal Boolean IsAllowedFileOrFolder(String file, Boolean isFolder)
         {
-            return IsAllowedFile(file) || IsAllowedFolder(file);
+            return isFolder ? IsAllowedFolder(file) : IsAllowedFile(file);
         }
 
         /// <summary>

@@ -9,8 +9,9 @@ namespace BelveVo.Controller.SyncService
     using BelveVo.Controller.Events;
     using System.IO;
     using BelveVo.Controller.Logger;
-    using BelveVo.Controller.Services;
+    using static BelveVo.Controller.Services;
     using BelveVo.Controller.Settings;
+    using SkyPath;
 
     /// <summary>
     /// сщьщмтвщ файловой системы с сервером и локальной базой данных
@@ -132,7 +133,7 @@ namespace BelveVo.Controller.SyncService
                     foreach (var file in e.Objects)
                     {
                         var entity = file.Type == FileObjectType.File
-                                           ? DB.FindImageByRelativePath(file.PathName)
+                                           ? DB.FindImageByRelativePath(file.PathName, true)
                                            : DB.FindFolderByName(file.PathName);
                         if (entity == null)
                         {
@@ -172,7 +173,7 @@ namespace BelveVo.Controller.SyncService
                         // The record is found under the old path, because the database still holds
                         // the name from before the rename.
                         var entity = file.Type == FileObjectType.File
-                                           ? DB.FindImageByRelativePath(fileExtended.OldPathName)
+                                           ? DB.FindImageByRelativePath(fileExtended.OldPathName, true)
                                            : DB.FindFolderByName(fileExtended.OldPathName);
                         if (entity == null)
                         {
@@ -182,7 +183,7 @@ namespace BelveVo.Controller.SyncService
                         entity.LocalName = fileExtended.PathName;
                         // A record already in Moving keeps its state, so a move the sync itself
                         // started is not reported back as a local change.
-                        if (entity.State != (long)DB.DB_FileObjectState.Moving)
+                        if (entity.State != (long)DB.DB_FileObjectState.MovedRemotely)
                         {
 
 
@@ -358,7 +359,7 @@ namespace BelveVo.Controller.SyncService
                                 // is renamed as well, so the media pass still finds it.
                                 foreach (var media in DB.FindMediaByFolderID(entity.FolderID))
                                 {
-                                    var slashIndex = media.LocalName.IndexOf('\\');
+                                    var slashIndex = media.LocalName.IndexOf(Path.DirectorySeparatorChar);
                                     var newName = entity.LocalName + media.LocalName.Substring(slashIndex);
                                     _logger.debug("newName = " + newName);
                                     foreach (var file in files)
@@ -432,7 +433,7 @@ namespace BelveVo.Controller.SyncService
                             * to be deleted locally *provided there are medias in that folder
                             * */
                             if (folder.mediaList.Data == null)
-                                files.RemoveAll(f => f.PathName.StartsWith(entity.LocalName + "\\"));
+                                files.RemoveAll(f => f.PathName.StartsWith(entity.LocalName + Path.DirectorySeparatorChar));
                         }
                         else
                         {
@@ -583,7 +584,7 @@ namespace BelveVo.Controller.SyncService
                     foreach (var file in files)
                     {
                         _logger.debug("file.PathName = " + file.PathName);
-                        var entity = DB.FindImageByRelativePath(file.PathName);
+                        var entity = DB.FindImageByRelativePath(file.PathName, true);
                         if (entity != null)
                         {
                             _logger.debug("file was deleted remotely");
@@ -708,7 +709,7 @@ namespace BelveVo.Controller.SyncService
         {
             SkypathDataSet.EntityRow entity = null;
             if (file.Type == FileObjectType.File)
-                entity = DB.FindImageByRelativePath(file.PathName) ?? DB.InsertNewImageLocally(file.PathName, file.Size);
+                entity = DB.FindImageByRelativePath(file.PathName, true) ?? DB.InsertNewImageLocally(file.PathName, file.Size);
             else
                 entity = DB.FindFolderByName(file.PathName) ?? DB.InsertNewFolderLocally(file.PathName);
 
@@ -733,9 +734,7 @@ namespace BelveVo.Controller.SyncService
                     ImageService.ScheduleForUpload(file.PathName, entity.ID, force);
                     return true;
                 case DB.DB_FileObjectState.DownloadPending:
-                    // Format index {1} is used with only one argument. string.Format would throw
-                    // FormatException here unless the logger handles it differently.
-                    _logger.error("ScheduleMediaActionFromFileSystem (local). Incosistent media state state:{1}",
+                    _logger.error("ScheduleMediaActionFromFileSystem (local). Incosistent media state state:{0}",
                                   Enum.ToObject(typeof(DB.DB_FileObjectState), entity.State).ToString());
                     break;
                 case DB.DB_FileObjectState.AwaitingForFolderLocally:

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
-using BelveVo.Properties;
+using SkyPath.Properties;
 
 namespace BelveVo.Controller.SynoRiaService
 {
@@ -22,33 +22,33 @@ namespace BelveVo.Controller.SynoRiaService
         /// </summary>
         public MediaListData(IDictionary<string, object> mediaListObject)
         {
-            if (mediaListObject.ContainsKey(Resources.BelveVoSynoRiaVersionKey))
+            if (mediaListObject.ContainsKey(Resources.SkyPathSynoRiaVersionKey))
             {
                 // A non-string value becomes null through "as", and Convert.ToInt32(null) gives 0,
                 // so a numeric version silently reads as 0.
-                var stringVersion = mediaListObject[Resources.BelveVoSynoRiaVersionKey] as string;
+                var stringVersion = mediaListObject[Resources.SkyPathSynoRiaVersionKey] as string;
                 Version = System.Convert.ToInt32(stringVersion);
             }
 
-            if (mediaListObject.ContainsKey(Resources.BelveVoSynoRiaLimitKey))
+            if (mediaListObject.ContainsKey(Resources.SkyPathSynoRiaLimitKey))
             {
-                var stringLimit = mediaListObject[Resources.BelveVoSynoRiaLimitKey] as string;
+                var stringLimit = mediaListObject[Resources.SkyPathSynoRiaLimitKey] as string;
                 Limit = System.Convert.ToInt32(stringLimit);
             }
 
-            var status = mediaListObject[Resources.BelveVoSynoRiaStatusKey];
-            var baseUrl = mediaListObject[Resources.BelveVoSynoRiaBaseUrlKey] as string;
+            var status = mediaListObject[Resources.SkyPathSynoRiaStatusKey];
+            var baseUrl = mediaListObject[Resources.SkyPathSynoRiaBaseUrlKey] as string;
 
             // Without a count key the size of the images array is used instead, e.g. three entries
             // give Count = 3; any other value type leaves Count at 0.
-            if (mediaListObject.ContainsKey(Resources.BelveVoSynoRiaCountKey))
+            if (mediaListObject.ContainsKey(Resources.SkyPathSynoRiaCountKey))
             {
-                var Object = mediaListObject[Resources.BelveVoSynoRiaCountKey];
+                var Object = mediaListObject[Resources.SkyPathSynoRiaCountKey];
                 Count = System.Convert.ToInt32(Object);
             }
             else
             {
-                var images = mediaListObject[Resources.BelveVoSynoRiaImagesKey];
+                var images = mediaListObject[Resources.SkyPathSynoRiaImagesKey];
                 if (images is JavaScriptArray)
                     Count = (images as JavaScriptArray).Count;
             }
@@ -58,15 +58,15 @@ namespace BelveVo.Controller.SynoRiaService
             if (System.Convert.GetTypeCode(status) != System.TypeCode.String)
                 Status = System.Convert.ToInt32(status);
 
-            if (mediaListObject.ContainsKey(Resources.BelveVoSpaceUsed))
+            if (mediaListObject.ContainsKey(Resources.SkyPathSpaceUsed))
             {
-                var Object = mediaListObject[Resources.BelveVoSpaceUsed];
+                var Object = mediaListObject[Resources.SkyPathSpaceUsed];
                 SpaceUsed = System.Convert.ToInt32(Object);
             }
 
-            if (mediaListObject.ContainsKey(Resources.BelveVoSpaceLimit))
+            if (mediaListObject.ContainsKey(Resources.SkyPathSpaceLimit))
             {
-                var Object = mediaListObject[Resources.BelveVoSpaceLimit];
+                var Object = mediaListObject[Resources.SkyPathSpaceLimit];
                 SpaceLimit = System.Convert.ToInt32(Object);
             }
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using BelveVo.Controller.Logger;
 using BelveVo.Controller.Settings;
-using BelveVo.Controller.Services;
+using static BelveVo.Controller.Services;
 using BelveVo.Controller.Events;
 
 namespace BelveVo.View.Preferences

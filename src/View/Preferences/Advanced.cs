@@ -1,15 +1,14 @@
 using System;
 using System.Windows.Forms;
 using BelveVo.Controller.Events;
-using BelveVo.Controller.Services;
+using static BelveVo.Controller.Services;
 using BelveVo.Controller.Settings;
-using BelveVo.View.Common;
 using System.IO;
 using SkyPath.Properties;
 
 namespace BelveVo.View.Preferences
 {
-    using Preferences = BelveVo.Controller.Settings.Preferences;
+    using SettingsPreferences = BelveVo.Controller.Settings.Preferences;
 
     public partial class Advanced : UserControl, IPreferencesPage
     {
@@ -41,9 +40,9 @@ namespace BelveVo.View.Preferences
         }
         private void ReadAdvancedPage()
         {
-            txtBoxFolderLocation.Text = Preferences.Folder;
+            txtBoxFolderLocation.Text = SettingsPreferences.Folder;
 
-            chkAutoStart.Checked = Preferences.AutoRun;
+            chkAutoStart.Checked = SettingsPreferences.AutoRun;
             #region Refresh interval
             // The list is cleared first so that repeated loads from Cancel do not add duplicate
             // items.
@@ -66,7 +65,7 @@ namespace BelveVo.View.Preferences
         {
             foreach (CmbItem item in cmbBoxRefreshInterval.Items)
             {
-                if (item.Interval == Preferences.RefreshInterval)
+                if (item.Interval == SettingsPreferences.RefreshInterval)
                     return cmbBoxRefreshInterval.Items.IndexOf(item);
             }
             // A stored interval that is not in the list shows as the first item, and the next Save
@@ -84,7 +83,7 @@ namespace BelveVo.View.Preferences
             {
                 // Paths that differ only in letter case count as the same folder and trigger no
                 // move.
-                if (!favFolder.Equals(Preferences.Folder, StringComparison.CurrentCultureIgnoreCase))
+                if (!favFolder.Equals(SettingsPreferences.Folder, StringComparison.CurrentCultureIgnoreCase))
                 {
                     if(MessageBox.Show("This will move SkyPath folder and all the files inside from its current location to "+favFolder, "Please confirm", MessageBoxButtons.OKCancel) == DialogResult.OK)
                     {
@@ -93,13 +92,13 @@ namespace BelveVo.View.Preferences
                         if (!FileManager.MoveFolder(favFolder)) {
                             // On failure the box goes back to the current folder, so the next Save
                             // compares equal and does not ask again.
-                            txtBoxFolderLocation.Text = Preferences.Folder;
+                            txtBoxFolderLocation.Text = SettingsPreferences.Folder;
                         }
                     }
                 }
             }
             //Auto start
-            Preferences.AutoRun = chkAutoStart.Checked;
+            SettingsPreferences.AutoRun = chkAutoStart.Checked;
             // SyncStop ran once the move was confirmed, even if the move then failed, so sync is
             // resumed on either outcome.
             if (isMoved)
@@ -107,9 +106,9 @@ namespace BelveVo.View.Preferences
 
             //refresh interval
             #region Refresh interval
-            if (((CmbItem)cmbBoxRefreshInterval.SelectedItem).Interval != Preferences.RefreshInterval)
+            if (((CmbItem)cmbBoxRefreshInterval.SelectedItem).Interval != SettingsPreferences.RefreshInterval)
             {
-                Preferences.RefreshInterval = ((CmbItem)cmbBoxRefreshInterval.SelectedItem).Interval;
+                SettingsPreferences.RefreshInterval = ((CmbItem)cmbBoxRefreshInterval.SelectedItem).Interval;
                 SyncManager.ChangeRecurringRefreshInterval();
             }
             #endregion

@@ -1,6 +1,5 @@
 using BelveVo.Controller.Events;
 using BelveVo.Controller.Settings;
-using BelveVo.Controller.Settings.Abstraction;
 using System;
 using System.Windows.Forms;
 

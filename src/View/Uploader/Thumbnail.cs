@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Threading;
 using System.Windows.Forms;
-using BelveVo.Properties;
+using SkyPath.Properties;
 
 namespace BelveVo.View.Uploader
 {

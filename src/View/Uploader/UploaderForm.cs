@@ -6,8 +6,9 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using BelveVo.Controller;
-using BelveVo.Controller.Services;
-using BelveVo.Properties;
+using static BelveVo.Controller.Services;
+using SkyPath.Properties;
+using Properties = SkyPath.Properties;
 using BelveVo.View.Uploader;
 using Path = System.IO.Path;
 
@@ -134,11 +135,11 @@ namespace BelveVo.View.Uploader
     public readonly Dictionary<string, Thumbnail> Thumbnails = new Dictionary<string, Thumbnail>();
     private readonly string[] linkFormats = new[]
                                               {
-                                                Properties.Resources.BelveVoDownloadThumbImageRequest,
-                                                Properties.Resources.BelveVoDownloadSmallImageRequest,
-                                                Properties.Resources.BelveVoDownloadMediumImageRequest,
-                                                Properties.Resources.BelveVoDownloadLargeImageRequest,
-                                                Properties.Resources.BelveVoDownloadImageRequestSSLFormat
+                                                Properties.Resources.SkyPathDownloadThumbImageRequest,
+                                                Properties.Resources.SkyPathDownloadSmallImageRequest,
+                                                Properties.Resources.SkyPathDownloadMediumImageRequest,
+                                                Properties.Resources.SkyPathDownloadLargeImageRequest,
+                                                Properties.Resources.SkyPathDownloadImageRequestSSLFormat
                                               };
 
     private readonly string[] linkTypes = new[]
@@ -282,7 +283,7 @@ namespace BelveVo.View.Uploader
       libraryComboBox.Items.Clear();
       libraryComboBox.Items.Add("BelveVo");
       // With the service not configured, only the default entry is offered.
-      if (ImageService.State == SynoRiaService.ImageServiceState.NotConfigured)
+      if (ImageService.State == Controller.SynoRiaService.ImageServiceState.NotConfigured)
         return;
       var folders = FileManager.GetFolders();
       foreach (var folder in folders)

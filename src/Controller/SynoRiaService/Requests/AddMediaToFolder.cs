@@ -5,7 +5,7 @@ using System.Linq;
 using BelveVo.Controller.Events;
 using BelveVo.Controller.Logger;
 using SkyPath.Properties;
-using SkypathDataSet;
+using static SkyPath.SkypathDataSet;
 
 using Newtonsoft.Json;
 

@@ -3,7 +3,7 @@ using System;
 using BelveVo.Controller.Events;
 using BelveVo.Controller.Logger;
 using SkyPath.Properties;
-using SkypathDataSet;
+using static SkyPath.SkypathDataSet;
 
 using Newtonsoft.Json;
 

@@ -1,5 +1,5 @@
 using BelveVo.Controller.Logger;
-using BelveVo.Properties;
+using SkyPath.Properties;
 using Newtonsoft.Json;
 using System;
 using BelveVo.Controller.Events;
@@ -22,16 +22,16 @@ namespace BelveVo.Controller.SynoRiaService.Requests
             new Logger.Logger(typeof(DeleteMedia));
 
         public DeleteMedia(long serverID, string remoteFileName, string localFileName, string userId, long dbID)
-            : base(Services.Protocol, Resources.BelveVoDeleteImageRequestURL, null, null)
+            : base(Services.Protocol, Resources.SkyPathDeleteImageRequestURL, null, null)
         {
-            AddParameter(Resources.BelveVoDeleteImageUserIDKey, userId);
-            AddParameter(Resources.BelveVoSynoRiaServiceDevKeyKey, Program.ApplicationProperties.SYNORIA_DEVKEY);
+            AddParameter(Resources.SkyPathDeleteImageUserIDKey, userId);
+            AddParameter(Resources.SkyPathSynoRiaServiceDevKeyKey, Program.ApplicationProperties.SYNORIA_DEVKEY);
             RequestMethod = RequestMethodType.PostMultipart;
 
             _logger.debug(
                 "DeleteMedia() ");
 
-            AddParameter(Resources.BelveVoSynoRiaDeleteLinkKey, GetLink(serverID, remoteFileName));
+            AddParameter(Resources.SkyPathSynoRiaDeleteLinkKey, GetLink(serverID, remoteFileName));
             FileName = localFileName;
             DataBaseId = dbID;
 
@@ -57,9 +57,9 @@ namespace BelveVo.Controller.SynoRiaService.Requests
             if (responseObject is JavaScriptObject)
             {
                 var response = responseObject as JavaScriptObject;
-                if (response[Resources.BelveVoSynoRiaStatusKey] is string)
+                if (response[Resources.SkyPathSynoRiaStatusKey] is string)
                 {
-                    var responseStatus = response[Resources.BelveVoSynoRiaStatusKey] as string;
+                    var responseStatus = response[Resources.SkyPathSynoRiaStatusKey] as string;
                     if (responseStatus.Equals("1"))
                     {
                         if (OnSuccessRequest == null)
@@ -81,7 +81,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
 
         private static string GetLink(SynoRiaMedia media)
         {
-            return String.Format(Resources.BelveVoSynoRiaImageLinkFormat,
+            return String.Format(Resources.SkyPathSynoRiaImageLinkFormat,
                 media.Server, media.Bucket, media.FileName);
         }
 
@@ -89,7 +89,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
         {
             // The bucket is derived from the remote file name. The format gets server, bucket and
             // file name in that order.
-            return String.Format(Resources.BelveVoSynoRiaImageLinkFormat,
+            return String.Format(Resources.SkyPathSynoRiaImageLinkFormat,
                 serverID, SynoRiaMedia.GetBucket(remoteFileName), remoteFileName);
         }
     }

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System.Windows.Forms;
 using BelveVo.Controller.Events;
 using BelveVo.Controller.Logger;
+using SkyPath;
 using SkyPath.Properties;
 
 namespace BelveVo.Controller.SynoRiaService.Requests

@@ -45,7 +45,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
             var media = DB.FindMediaByMediaID(ImageInfo.Server, ImageInfo.Id);
             if (media != null)
             {
-                media.State = EntityState.Loading;
+                media.State = (long)DB.DB_FileObjectState.Downloading;
                 DB.UpdateMedia(media);
             }
             

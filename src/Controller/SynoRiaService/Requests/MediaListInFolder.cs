@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using BelveVo.Controller.Events;
 using BelveVo.Controller.Logger;
-using BelveVo.Properties;
+using SkyPath.Properties;
 
 namespace BelveVo.Controller.SynoRiaService.Requests
 {
@@ -18,13 +18,13 @@ namespace BelveVo.Controller.SynoRiaService.Requests
         /// Views one folder by server and internal name, with the user id sent as a cookie.
         /// </summary>
         public MediaListInFolder(SynoRiaFolder folder, string userId) :
-            base(Services.Protocol, Resources.BelveVoFoldersRequestURL, null, null)
+            base(Services.Protocol, Resources.SkyPathFoldersRequestURL, null, null)
         {
-            AddParameter(Resources.BelveVoFoldersActionKey, Resources.BelveVoFoldersActionViewFolder);
-            AddParameter(Resources.BelveVoSynoRiaServerKey, folder.Server.ToString());
-            AddParameter(Resources.BelveVoFoldersGalleryKey, folder.InternalName);
+            AddParameter(Resources.SkyPathFoldersActionKey, Resources.SkyPathFoldersActionViewFolder);
+            AddParameter(Resources.SkyPathSynoRiaServerKey, folder.Server.ToString());
+            AddParameter(Resources.SkyPathFoldersGalleryKey, folder.InternalName);
 
-            AddCookie(Resources.BelveVoSynoRiaMyImagesKey, userId);
+            AddCookie(Resources.SkyPathSynoRiaMyImagesKey, userId);
 
             RequestMethod = RequestMethodType.PostMultipart;
             OnSuccess += MediaListInFolder_OnSuccess;
@@ -65,7 +65,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
             if (responseObject is JavaScriptObject)
             {
                 var jObject = responseObject as JavaScriptObject;
-                var status = jObject[Resources.BelveVoSynoRiaStatusKey] as string;
+                var status = jObject[Resources.SkyPathSynoRiaStatusKey] as string;
                 // Only the exact string "true" counts as success; a missing key or a boolean value
                 // gives null and is treated as failure.
                 if (status != "true")
@@ -80,7 +80,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
                 // empty and the request still succeeds.
                 if (Data.Count > 0)
                 {
-                    var obj = jObject[Resources.BelveVoSynoRiaFilesKey];
+                    var obj = jObject[Resources.SkyPathSynoRiaFilesKey];
                     if (obj is JavaScriptArray)
                     {
                         var files = obj as JavaScriptArray;

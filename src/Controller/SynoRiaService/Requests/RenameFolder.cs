@@ -2,7 +2,7 @@ using System;
 using Newtonsoft.Json;
 using BelveVo.Controller.Events;
 using BelveVo.Controller.Logger;
-using BelveVo.Properties;
+using SkyPath.Properties;
 
 namespace BelveVo.Controller.SynoRiaService.Requests
 {
@@ -15,17 +15,17 @@ namespace BelveVo.Controller.SynoRiaService.Requests
         public readonly string NewName;
 
         public RenameFolder(SynoRiaFolder folder, string newName, string userId) :
-            base(Services.Protocol, Resources.BelveVoFoldersRequestURL, null, null)
+            base(Services.Protocol, Resources.SkyPathFoldersRequestURL, null, null)
         {
             Folder = folder;
             NewName = newName;
 
             // Unlike viewing a folder, no server parameter is sent for a rename.
-            AddParameter(Resources.BelveVoFoldersActionKey, Resources.BelveVoFoldersActionRenameFolder);
-            AddParameter(Resources.BelveVoFoldersGalleryKey, folder.InternalName);
-            AddParameter(Resources.BelveVoFoldersTitleKey, newName);
+            AddParameter(Resources.SkyPathFoldersActionKey, Resources.SkyPathFoldersActionRenameFolder);
+            AddParameter(Resources.SkyPathFoldersGalleryKey, folder.InternalName);
+            AddParameter(Resources.SkyPathFoldersTitleKey, newName);
 
-            AddCookie(Resources.BelveVoSynoRiaMyImagesKey, userId);
+            AddCookie(Resources.SkyPathSynoRiaMyImagesKey, userId);
 
             RequestMethod = RequestMethodType.PostMultipart;
             OnSuccess += RenameFolder_OnSuccess;
@@ -53,7 +53,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
             if (responseObject is JavaScriptObject)
             {
                 var jObject = responseObject as JavaScriptObject;
-                var status = jObject[Resources.BelveVoSynoRiaStatusKey] as string;
+                var status = jObject[Resources.SkyPathSynoRiaStatusKey] as string;
                 if (status != "true")
                 {
                     _logger.error("RenameFolder_OnSuccess: failed status");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelveVo.Controller.Logger;
-using BelveVo.Controller.SynoRiaRequests;
 using IO = System.IO;
 using BelveVo.Controller.Events;
 

@@ -3,10 +3,10 @@ using System.Text;
 using Newtonsoft.Json;
 using BelveVo.Controller.Events;
 using BelveVo.Controller.Logger;
-using BelveVo.Controller.Wrappers.SynoRiaService;
 using BelveVo.Database;
+using SkyPath;
 using SkyPath.Properties;
-using Services = BelveVo.Controller.SynoRiaService.Services;
+using Services = BelveVo.Controller.Services;
 using System;
 using Microsoft.Win32;
 
@@ -62,7 +62,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
             SkypathDataSet.EntityRow entity = DB.FindMediaByID(DataBaseId);
             if (entity != null)
             {
-                entity.State = (Int64)BelveVo.Database.MediaWrapper.MediaState.Uploading;
+                entity.State = (Int64)DB.DB_FileObjectState.Uploading;
                 DB.UpdateMedia(entity);
             }
 
