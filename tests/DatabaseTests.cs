@@ -7,34 +7,12 @@ using State = BelveVo.Database.DB.DB_FileObjectState;
 
 namespace SkyPath.Tests
 {
-    /// <summary>
-    /// Points the settings store at a fresh data base file and opens DB on it.
-    /// </summary>
-    public class DatabaseFixture : IDisposable
-    {
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "SkyPathDbTests" + Guid.NewGuid().ToString("N"));
-
-        public DatabaseFixture()
-        {
-            Storage.Initialize("SkyPathTests");
-            Storage.SetValue("DataBaseLocation", Path.Combine(Folder, "test.db"));
-            DB.Release();
-            DB.Init();
-        }
-
-        public void Dispose()
-        {
-            DB.Release();
-            try { Directory.Delete(Folder, true); } catch (IOException) { }
-        }
-    }
-
-    [Collection("Database")]
-    public class DatabaseTests : IClassFixture<DatabaseFixture>
+    [Collection("Program")]
+    public class DatabaseTests
     {
         private const long Server = 3;
 
-        public DatabaseTests(DatabaseFixture fixture)
+        public DatabaseTests(ProgramFixture fixture)
         {
             // Rebuilding over the rows a previous test left also proves DropDB works on a used file.
             DB.DropDB();

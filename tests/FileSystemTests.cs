@@ -1,6 +1,5 @@
 using BelveVo.Controller;
 using BelveVo.Controller.FileSystem;
-using BelveVo.Controller.Settings;
 using BelveVo.Database;
 using System;
 using System.Collections.Generic;
@@ -13,54 +12,42 @@ using Xunit;
 namespace SkyPath.Tests
 {
     /// <summary>
-    /// A fresh data base, a synchronized image service (the monitor holds its batches otherwise) and
-    /// an application context whose tray only has the renamed-files list the monitor writes to. The
-    /// context and tray are made without their constructors, which would start the whole program.
-    /// </summary>
-    public class FileSystemFixture : IDisposable
-    {
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "SkyPathFsTests" + Guid.NewGuid().ToString("N"));
-
-        public FileSystemFixture()
-        {
-            Storage.Initialize("SkyPathTests");
-            Storage.SetValue("DataBaseLocation", Path.Combine(Folder, "test.db"));
-            DB.Release();
-            DB.Init();
-            var tray = (TrayIconManager)FormatterServices.GetUninitializedObject(typeof(TrayIconManager));
-            typeof(TrayIconManager).GetProperty("RenamedFiles").SetValue(tray, new List<string>());
-            var context = (SkyPathApplicationContext)FormatterServices.GetUninitializedObject(typeof(SkyPathApplicationContext));
-            typeof(SkyPathApplicationContext).GetProperty("TrayIcon").SetValue(context, tray);
-            Program.ApplicationProperties.AppContext = context;
-            Services.ImageService.SetSynchronizedStatus();
-        }
-
-        public void Dispose()
-        {
-            Program.ApplicationProperties.AppContext = null;
-            DB.Release();
-            try { Directory.Delete(Folder, true); } catch (IOException) { }
-        }
-    }
-
-    /// <summary>
     /// The rules of FileSystemMonitor, on a real folder watched through FileSystemManager. Batches
     /// come 5 seconds after the first change, so each test takes some seconds.
     /// </summary>
-    [Collection("Database")]
-    public class FileSystemTests : IClassFixture<FileSystemFixture>, IDisposable
+    [Collection("Program")]
+    public class FileSystemTests : IDisposable
     {
+        private readonly ProgramFixture _fixture;
         private readonly string _root;
+        private readonly bool _fakeContext;
+        private readonly List<long> _rows = new List<long>();
         private readonly List<List<string>> _new = new List<List<string>>();
         private readonly List<string> _updated = new List<string>();
         private readonly List<string> _deleted = new List<string>();
 
         private static FileSystemManager Manager { get { return Services.FileManager; } }
 
-        public FileSystemTests(FileSystemFixture fixture)
+        /// <summary>
+        /// The monitor holds its batches until the image service is synchronized, and notes renames
+        /// in the tray's list: without a running program, the context and its tray are made without
+        /// their constructors (which would start everything) and only get that list.
+        /// </summary>
+        public FileSystemTests(ProgramFixture fixture)
         {
-            DB.DropDB();
-            _root = Path.Combine(fixture.Folder, Guid.NewGuid().ToString("N"));
+            _fixture = fixture;
+            if (Program.ApplicationProperties.AppContext == null)
+            {
+                _fakeContext = true;
+                var tray = (TrayIconManager)FormatterServices.GetUninitializedObject(typeof(TrayIconManager));
+                typeof(TrayIconManager).GetProperty("RenamedFiles").SetValue(tray, new List<string>());
+                var context = (SkyPathApplicationContext)FormatterServices.GetUninitializedObject(typeof(SkyPathApplicationContext));
+                typeof(SkyPathApplicationContext).GetProperty("TrayIcon").SetValue(context, tray);
+                Program.ApplicationProperties.AppContext = context;
+            }
+            Services.ImageService.SetSynchronizedStatus();
+
+            _root = Path.Combine(fixture.Home, "FileSystemTests" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(_root, "Trip"));
             Manager.Folder = _root;
             Manager.OnNew += OnNew;
@@ -74,6 +61,19 @@ namespace SkyPath.Tests
             Manager.OnNew -= OnNew;
             Manager.OnUpdated -= OnUpdated;
             Manager.OnDeleted -= OnDeleted;
+            Manager.Folder = _fixture.SyncFolder;
+            foreach (var id in _rows) DB.DeleteMediaByID(id);
+            if (_fakeContext) Program.ApplicationProperties.AppContext = null;
+            Directory.Delete(_root, true);
+        }
+
+        /// <summary>
+        /// A file the data base knows, as if uploaded.
+        /// </summary>
+        private void Known(string name)
+        {
+            File.WriteAllText(Full(name), "x");
+            _rows.Add(DB.InsertNewImageLocally(name, 1).ID);
         }
 
         private void OnNew(object sender, FileSystemListenerEventArgs e) { lock (_new) _new.Add(e.Objects.Select(Describe).ToList()); }
@@ -105,11 +105,7 @@ namespace SkyPath.Tests
             // Mono raises a move's create and delete on different threads, in either order; several
             // moves at once go through both branches (delete first, create first).
             var names = Enumerable.Range(0, 6).Select(i => "p" + i + ".jpg").ToList();
-            foreach (var name in names)
-            {
-                File.WriteAllText(Full(name), "x");
-                DB.InsertNewImageLocally(name, 1);
-            }
+            foreach (var name in names) Known(name);
             Manager.IsEnabled = true;
             foreach (var name in names) File.Move(Full(name), Full(P("Trip", name)));
 
@@ -124,8 +120,7 @@ namespace SkyPath.Tests
         {
             Directory.CreateDirectory(Full("Album"));
             Directory.CreateDirectory(Full("Other"));
-            File.WriteAllText(Full("a.jpg"), "x");
-            DB.InsertNewImageLocally("a.jpg", 1);
+            Known("a.jpg");
             Manager.IsEnabled = true;
 
             Directory.Move(Full("Album"), Full("Album2"));
@@ -160,7 +155,8 @@ namespace SkyPath.Tests
         public void CopyAndMoveKeepFilesThatAreThere()
         {
             File.WriteAllText(Full(P("Trip", "a.jpg")), "old");
-            var source = Path.Combine(Path.GetDirectoryName(_root), "a.jpg");
+            Directory.CreateDirectory(Full("Other"));
+            var source = Full(P("Other", "a.jpg"));
             File.WriteAllText(source, "new");
 
             string name = null;

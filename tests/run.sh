@@ -10,9 +10,9 @@ export HOME="$(mktemp -d)" MONO_IOMAP=all
 results="$HOME/results.xml"
 status=0
 if [ -n "${DISPLAY:-}" ]; then
-  mono "$runner" tests/bin/Debug/net48/SkyPath.Tests.dll -noshadow -xml "$results" "$@" || status=$?
+  mono "$runner" tests/bin/Debug/net48/SkyPath.Tests.dll -noshadow -noappdomain -xml "$results" "$@" || status=$?
 else
-  xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Debug/net48/SkyPath.Tests.dll -noshadow -xml "$results" "$@" || status=$?
+  xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Debug/net48/SkyPath.Tests.dll -noshadow -noappdomain -xml "$results" "$@" || status=$?
 fi
 if [ -f "$results" ]; then
   total=$(grep -o 'total="[0-9]*"' "$results" | head -1 | tr -dc 0-9)

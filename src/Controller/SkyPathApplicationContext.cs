@@ -17,6 +17,7 @@ namespace BelveVo.Controller
 
 		private readonly Logger.Logger _logger = new Logger.Logger(typeof(SkyPathApplicationContext));
 		private readonly IContainer _components = new Container();
+		private readonly Control _invoker = new Control();
 		private View.Preferences.Preferences _preferences;
 		private bool _closing;
 
@@ -42,6 +43,9 @@ namespace BelveVo.Controller
 			TrayIcon.ShowHelp += OnShowHelp;
 			TrayIcon.BeforeExit += OnBeforeExit;
 			TrayIcon.Exit += OnExit;
+
+			// The message loop can only be ended from its own thread.
+			IntPtr invokerHandle = _invoker.Handle;
 
 			// The services start once the message loop runs: Program sets AppContext only after
 			// this constructor, the file monitor reads it, and CloseApplication must reach a
@@ -71,7 +75,11 @@ namespace BelveVo.Controller
 			// A missing folder shows the folder-missing dialog here, whose Quit closes the program.
 			FileManager.IsEnabled = true;
 			if (_closing)
+			{
+				// Under Mono the quit that Quit posts ends only the dialog's own message loop.
+				Application.ExitThread();
 				return;
+			}
 
 			Services.Uploader.Init();
 			ImageService.OnMediaStateChanged += Services.Uploader.OnProgressRequest;
@@ -81,6 +89,25 @@ namespace BelveVo.Controller
 			// the handle made here on the UI thread.
 			IntPtr handle = NewVersionAvailable.Handle;
 
+			// Unlink in the preferences signs the service out; account setup is then offered again.
+			ImageService.OnStatusChanged += OnImageServiceStateChanged;
+
+			ImageService.UpdateServerInfo();
+		}
+
+		private void OnImageServiceStateChanged(object sender, Events.ImageServiceStateEventArgs e)
+		{
+			if (e.Data == SynoRiaService.ImageServiceState.NotConfigured && !_closing)
+				_invoker.BeginInvoke(new MethodInvoker(OnAccountUnlinked));
+		}
+
+		private void OnAccountUnlinked()
+		{
+			if (!SetupAccount())
+			{
+				CloseApplication();
+				return;
+			}
 			ImageService.UpdateServerInfo();
 		}
 
@@ -100,10 +127,16 @@ namespace BelveVo.Controller
 
 		/// <summary>
 		/// Stops watching, syncing and the service, and ends the message loop; Program then
-		/// releases the services.
+		/// releases the services. May be called from any thread (the folder-missing dialog also
+		/// runs on the file watcher's thread).
 		/// </summary>
 		public void CloseApplication()
 		{
+			if (_invoker.InvokeRequired)
+			{
+				_invoker.BeginInvoke(new MethodInvoker(CloseApplication));
+				return;
+			}
 			if (_closing)
 				return;
 			_closing = true;
@@ -119,15 +152,20 @@ namespace BelveVo.Controller
 		{
 			TrayIcon.Dispose();
 			_components.Dispose();
+			_invoker.Dispose();
 			base.ExitThreadCore();
 		}
 
 		/// <summary>
-		/// Folders and web pages open the way Windows Explorer opens them.
+		/// Opens a folder or web page with the desktop's opener. Mono's Process.Start of a folder
+		/// or web address fails without running xdg-open, so under Mono xdg-open is started by name.
 		/// </summary>
-		private static void Open(string target)
+		internal static void Open(string target)
 		{
-			Process.Start("explorer", "\"" + target + "\"");
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				Process.Start("xdg-open", "\"" + target + "\"");
+			else
+				Process.Start(target);
 		}
 
 		#region Tray icon events

@@ -192,7 +192,7 @@ namespace BelveVo.Controller
 			if (fullFileName == null || di == null)
 				return;
 			
-			Process.Start(di.FullName);
+			SkyPathApplicationContext.Open(di.FullName);
 		}
 
 		private void OnTrayIconDoubleClick(object sender, EventArgs e)
@@ -212,7 +212,7 @@ namespace BelveVo.Controller
 
 		private void OnTrayIconLeaveFeedbackClick(object sender, EventArgs e)
 		{
-			Process.Start("http://synoria.us/content.php?page=email&q=customer");
+			SkyPathApplicationContext.Open("http://synoria.us/content.php?page=email&q=customer");
 		}
 
 		private void OnTrayIconShowUploaderClick(object sender, EventArgs e)

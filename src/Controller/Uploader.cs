@@ -136,12 +136,12 @@ namespace BelveVo.Controller
 
                 PendingFiles[e.File] = e.Position;
 
+                // The totals are taken under the lock, as they stand for this report.
+                int uploaded = uploadedFiles.Count;
+                int total = uploaded + PendingFiles.Count;
                 Form.BeginInvoke((MethodInvoker)delegate()
                 {
-                    // The totals are read when the delegate runs on the UI thread, after the lock
-                    // is released, so they may already include later changes.
-                    Form.OnFileUploadProgress(e.Position, e.Total,
-                        uploadedFiles.Count, uploadedFiles.Count + PendingFiles.Count);
+                    Form.OnFileUploadProgress(e.Position, e.Total, uploaded, total);
                 });
             }
         }

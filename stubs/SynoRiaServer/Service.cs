@@ -259,11 +259,13 @@ namespace SynoRiaServer
             {
                 if (named.Count == 0 || named.Contains(null)) return Json(Status(new JObject(), "false"));
                 foreach (var image in named) image.FolderId = folder.Id;
+                // The answer lists the folder's whole content: the client keeps it as the folder's list.
+                var content = ImagesOf(user).Where(i => i.FolderId == folder.Id).ToList();
                 return Json(Status(new JObject
                 {
                     [W["SkyPathSynoRiaBaseUrlKey"]] = BaseUrl(user),
-                    [W["SkyPathSynoRiaCountKey"]] = named.Count.ToString(),
-                    [W["SkyPathSynoRiaFilesKey"]] = new JArray(named.Select(MediaJson)),
+                    [W["SkyPathSynoRiaCountKey"]] = content.Count.ToString(),
+                    [W["SkyPathSynoRiaFilesKey"]] = new JArray(content.Select(MediaJson)),
                 }, "true"));
             }
 

@@ -69,6 +69,14 @@ namespace BelveVo.Controller.FileSystem
         }
 
         /// <summary>
+        /// True while the monitor holds changes not yet sent on as a batch.
+        /// </summary>
+        public bool HoldsChanges
+        {
+            get { return _monitor.HoldsChanges; }
+        }
+
+        /// <summary>
         /// Set while the folder-missing dialog is open.
         /// </summary>
         public bool FolderIsMissing { get; set; }

@@ -76,6 +76,22 @@ namespace BelveVo.Controller.FileSystem
         {
             get { return _filesWatcher != null ? _filesWatcher.EnableRaisingEvents : false; }
         }
+
+        /// <summary>
+        /// True while changes wait in the queues for their batch.
+        /// </summary>
+        public bool HoldsChanges
+        {
+            get
+            {
+                var created = _createdCollection;
+                var renamed = _renamedCollection;
+                var deleted = _deletedCollection;
+                // Read once each: Stop sets them to null.
+                return created != null && renamed != null && deleted != null
+                       && created.Count + renamed.Count + deleted.Count > 0;
+            }
+        }
         
         public void SetListener(IFileSystemListenerInvoker fileSystemListener)
         {
@@ -121,6 +137,8 @@ namespace BelveVo.Controller.FileSystem
                 FileManager.IsEnabled = false;
                 SyncManager.SyncStop();
                 new BelveVoFolderMissing().ShowDialog();
+                // Quit leaves the folder missing and the program closing.
+                if (FileManager.FolderIsMissing) return false;
             }
             
             // Files and folders use separate watchers with different NotifyFilter values, so a

@@ -799,6 +799,7 @@ namespace BelveVo.Controller.SyncService
                      * */
                     FileManager.Move(entity.LocalName, ref media.mergedFileName);
                     entity.LocalName = media.mergedFileName;
+                    entity["FolderID"] = (object)media.mergedFolderId ?? DBNull.Value;
                     entity.State = (long)DB.DB_FileObjectState.Ready;
                     DB.UpdateMedia(entity);
                     break;

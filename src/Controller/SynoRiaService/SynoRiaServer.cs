@@ -22,6 +22,8 @@ namespace BelveVo.Controller.SynoRiaService
         private readonly object _mutex = new object();
         // Media seen in server replies, by packed media id; AddMediaToFolder needs the media itself.
         private readonly Dictionary<long, SynoRiaMedia> _knownMedia = new Dictionary<long, SynoRiaMedia>();
+        // Records of uploaded files whose folder was not on the server yet; sent when a folder is created.
+        private readonly List<long> _awaitingFolder = new List<long>();
         // True from the start of UpdateServerInfo until the media list has arrived or a step failed.
         private volatile bool _waitingForResponse;
         private ServerRequest _infoRequest;
@@ -81,7 +83,10 @@ namespace BelveVo.Controller.SynoRiaService
             ServerRequest first = null;
             lock (_mutex)
             {
-                if (!_waitingForResponse && IsAllQueueEmpty() && _queue.NumberOfWaitingResponseRequests == 0)
+                // Local changes held for their batch wait for it: a pass would take a moved file
+                // for a deleted one and a new one. The batch comes once synchronized.
+                if (!_waitingForResponse && IsAllQueueEmpty() && _queue.NumberOfWaitingResponseRequests == 0
+                    && !(MediaState == ImageServiceMediaState.Syncronized && Services.FileManager.HoldsChanges))
                 {
                     _waitingForResponse = true;
                     first = _userId == null ? (ServerRequest)CreateLogin() : CreateAccountInfo();
@@ -262,6 +267,12 @@ namespace BelveVo.Controller.SynoRiaService
                 entity.LocalSize = e.Data.Length;
                 entity.State = (long)DB.DB_FileObjectState.Ready;
                 DB.UpdateMedia(entity);
+
+                // A server folder with content is made here by its first file; until Ready its
+                // record is dropped and made again by each sync, which then misses a rename there.
+                var folder = media.mergedFolderId == null ? null : DB.FindFolderByID(media.mergedFolderId.Value);
+                if (folder != null && folder.State == (long)DB.DB_FileObjectState.AwaitingForFolderRemotely)
+                    UpdateRecord(folder.ID, row => row.State = (long)DB.DB_FileObjectState.Ready);
             };
             request.OnFailedRequest += (sender, e) => _logger.error("Download failed: {0}", media.mergedFileName);
             Run(request);
@@ -329,11 +340,26 @@ namespace BelveVo.Controller.SynoRiaService
             if (!IsSignedIn("ScheduleNewFolder " + name)) return;
 
             var request = new CreateFolder(name, _userId, dbId);
-            request.OnSuccessRequest += (sender, e) => UpdateRecord(dbId, row =>
+            request.OnSuccessRequest += (sender, e) =>
             {
-                row.FolderID = DB.getMediaID(request.Data.Server, request.Data.Id).Value;
-                row.State = (long)DB.DB_FileObjectState.Ready;
-            });
+                UpdateRecord(dbId, row =>
+                {
+                    row.FolderID = DB.getMediaID(request.Data.Server, request.Data.Id).Value;
+                    row.State = (long)DB.DB_FileObjectState.Ready;
+                });
+                long[] waiting;
+                lock (_awaitingFolder)
+                {
+                    waiting = _awaitingFolder.ToArray();
+                    _awaitingFolder.Clear();
+                }
+                foreach (var waitingId in waiting)
+                {
+                    var row = DB.FindMediaByID(waitingId);
+                    if (row != null && row.State == (long)DB.DB_FileObjectState.MovedFromRootToFolderLocally)
+                        AddToFolder(row);
+                }
+            };
             request.OnFailedRequest += (sender, e) => _logger.error("Folder creation failed: {0}", name);
             Run(request);
         }
@@ -416,8 +442,8 @@ namespace BelveVo.Controller.SynoRiaService
         }
 
         /// <summary>
-        /// Adds the media to the folder named by the directory of its LocalName. Left for the next
-        /// sync while that folder is not on the server yet.
+        /// Adds the media to the folder named by the directory of its LocalName. While that folder
+        /// is not on the server yet, it waits for the folder's creation (or the next sync).
         /// </summary>
         private void AddToFolder(EntityRow entity)
         {
@@ -428,6 +454,8 @@ namespace BelveVo.Controller.SynoRiaService
             if (folder == null || media == null)
             {
                 _logger.warn("AddToFolder: folder or media of " + entity.LocalName + " not known on the server yet");
+                if (media != null)
+                    lock (_awaitingFolder) _awaitingFolder.Add(id);
                 return;
             }
 

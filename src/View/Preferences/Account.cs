@@ -24,6 +24,7 @@ namespace BelveVo.View.Preferences
         {
             // ImageService is static, so the handler is attached to a shared event.
             ImageService.OnStatusChanged += OnImageServiceStateChanged;
+            Disposed += (sender, e) => ImageService.OnStatusChanged -= OnImageServiceStateChanged;
             UpdateView();
         }
 

@@ -70,6 +70,7 @@ namespace BelveVo.View.Preferences
             this.txtBoxFolderLocation.Size = new System.Drawing.Size(245, 20);
             this.txtBoxFolderLocation.TabIndex = 0;
             this.txtBoxFolderLocation.Text = "C:\\Users\\User\\SkyPath";
+            this.txtBoxFolderLocation.TextChanged += new System.EventHandler(this.OnCommonCheckBoxCheckedChanged);
             // 
             // chkAutoStart
             // 

@@ -68,14 +68,14 @@ namespace BelveVo.View.Preferences
             // PrefLayout
             // 
             resources.ApplyResources(this.PrefLayout, "PrefLayout");
-            this.PrefLayout.Controls.Add(this.btnApply, 3, 3);
-            this.PrefLayout.Controls.Add(this.btnCancel, 2, 3);
-            this.PrefLayout.Controls.Add(this.btnOK, 1, 3);
+            this.PrefLayout.Controls.Add(this.btnApply, 3, 5);
+            this.PrefLayout.Controls.Add(this.btnCancel, 2, 5);
+            this.PrefLayout.Controls.Add(this.btnOK, 1, 5);
             this.PrefLayout.Controls.Add(this.toolBar, 0, 0);
             this.PrefLayout.Controls.Add(this.labelLine, 0, 1);
             this.PrefLayout.Controls.Add(this.tabAccount, 0, 2);
-            this.PrefLayout.Controls.Add(this.tabAdvanced, 0, 2);
-            this.PrefLayout.Controls.Add(this.tabBandwidth, 0, 2);
+            this.PrefLayout.Controls.Add(this.tabAdvanced, 0, 3);
+            this.PrefLayout.Controls.Add(this.tabBandwidth, 0, 4);
             this.PrefLayout.Name = "PrefLayout";
             // 
             // toolBar

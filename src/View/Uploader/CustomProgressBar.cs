@@ -28,8 +28,9 @@ namespace BelveVo.View.Uploader
             {
                 using (Graphics offscreen = Graphics.FromImage(offscreenImage))
                 {
-                    // Clear the background each time a custom progress bar is drawn.
-                    offscreen.Clear(UploaderForm.Green);
+                    // Clear the background each time a custom progress bar is drawn (the track,
+                    // where no visual styles draw one, as under Mono).
+                    offscreen.Clear(BackColor);
                     var rect = new Rectangle(0, 0, Width, Height);
                     if (ProgressBarRenderer.IsSupported)
                         ProgressBarRenderer.DrawHorizontalBar(offscreen, rect);

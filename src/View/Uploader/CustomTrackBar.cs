@@ -73,7 +73,7 @@ namespace BelveVo.View.Uploader
             DoubleBuffered = true;
             Cursor = Cursors.Hand;
             // Must be set before thumbRectangle, because X depends on Value.
-            Value = 2;
+            Value = oldValue = 2;
             thumbRectangle = new Rectangle(X - SizeOf.Thumb, 3, 2 * SizeOf.Thumb, SizeOf.Height + 2);
         }
 
@@ -108,8 +108,7 @@ namespace BelveVo.View.Uploader
         }
 
         /// <summary>
-        /// Starts at 0 while Value starts at 2, so the first FireValueChanged raises ValueChanged
-        /// even if Value is still 2.
+        /// The value last reported; starts equal to Value.
         /// </summary>
         private int oldValue;
 

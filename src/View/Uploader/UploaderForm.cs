@@ -118,9 +118,10 @@ namespace BelveVo.View.Uploader
         }
       }
 
-      // Takes the first family in the collection; every font in SetCustomFonts and OnFormResized
-      // is built from it.
-      FontFamilyRegular = pfc.Families[0];
+      // Takes the first family in the collection, by its name (registered above); every font in
+      // SetCustomFonts and OnFormResized is built from it. Mono's libgdiplus cannot measure a font
+      // of a private collection's own family.
+      FontFamilyRegular = new FontFamily(pfc.Families[0].Name);
     }
 
     [DllImport("gdi32.dll")]
@@ -294,7 +295,7 @@ namespace BelveVo.View.Uploader
 
     private void OnFilesLinkClicked(object sender, LinkClickedEventArgs e)
     {
-      System.Diagnostics.Process.Start(e.LinkText);
+      SkyPathApplicationContext.Open(e.LinkText);
     }
 
     private void OnFormResized(object sender, EventArgs e)
@@ -361,7 +362,7 @@ namespace BelveVo.View.Uploader
         return;
       var userWebSiteUrl = ImageService.GetUserWebSiteUrl();
       if (!string.IsNullOrEmpty(userWebSiteUrl))
-        System.Diagnostics.Process.Start(userWebSiteUrl);
+        SkyPathApplicationContext.Open(userWebSiteUrl);
     }
 
     private void OnSelectAllClick(object sender, EventArgs e)

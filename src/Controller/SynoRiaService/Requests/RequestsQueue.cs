@@ -64,7 +64,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
 				// uploads of files still in PendingFiles. OrderBy is stable, so other requests
 				// keep their enqueue order.
 				var preferences = from x in _requests orderby x is Login descending, 
-						(x is UploadMedia && Services.Uploader.PendingFiles.ContainsKey((x as UploadMedia).FileName)) 
+						(x is UploadMedia && Services.Uploader.PendingFiles.ContainsKey(Services.FileManager.GetRelativePathFromFull(IO.Path.Combine((x as UploadMedia).FolderName, (x as UploadMedia).FileName)))) 
 						descending select x;
 
 				var r = preferences.ToList().First();
