@@ -24,73 +24,9 @@ namespace SkyPath.Tests
     /// the opener stand-in (stubs/bin/xdg-open), which writes them to a log.
     /// </summary>
     [Collection("Program")]
-    public class TrayTests : IDisposable
+    public class TrayTests : RunningProgram
     {
-        private readonly ProgramFixture _fixture;
-        private readonly SynoRiaStub _server;
-        private readonly string _opened;
-        private readonly Thread _ui;
-        private SkyPathApplicationContext _context;
-        private Form _window;
-
-        public TrayTests(ProgramFixture fixture)
-        {
-            _fixture = fixture;
-            // What earlier runs leave: a stopped sync, a session, records and files.
-            typeof(SyncManager).GetProperty("IsStoped").SetValue(Services.SyncManager, false);
-            Services.ImageService.Reset();
-            Services.ImageService.Logout();
-            Preferences.UserName = "demo";
-            Preferences.Password = "demo";
-            DB.DropDB();
-            Directory.Delete(fixture.SyncFolder, true);
-            Directory.CreateDirectory(fixture.SyncFolder);
-            Services.FileManager.Folder = fixture.SyncFolder;
-
-            var root = new DirectoryInfo(Path.GetDirectoryName(typeof(TrayTests).Assembly.Location));
-            while (!Directory.Exists(Path.Combine(root.FullName, "stubs"))) root = root.Parent;
-            var bin = Path.Combine(root.FullName, "stubs", "bin");
-            var path = Environment.GetEnvironmentVariable("PATH");
-            if (!path.StartsWith(bin)) Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
-            _opened = Path.Combine(fixture.Home, "opened" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("SKYPATH_OPENED", _opened);
-
-            var seed = Image("seed.jpg");
-            _server = new SynoRiaStub("--user demo:demo", "--seed-image \"demo:" + seed + ":Holiday\"");
-
-            var made = new ManualResetEventSlim();
-            _ui = new Thread(() =>
-            {
-                _window = new Form();
-                IntPtr handle = _window.Handle;
-                _context = new SkyPathApplicationContext();
-                Program.ApplicationProperties.AppContext = _context;
-                made.Set();
-                Application.Run(_context);
-            });
-            _ui.SetApartmentState(ApartmentState.STA);
-            _ui.IsBackground = true;
-            _ui.Start();
-            made.Wait();
-            // Mono posts a thread's quit to the hidden window of the first thread that used
-            // WinForms unless the context has a main form: this thread's loop needs one to end.
-            _window.Invoke((MethodInvoker)(() => _context.MainForm = _window));
-            var synced = Until(() => Services.ImageService.MediaState == ImageServiceMediaState.Syncronized
-                && File.Exists(Path.Combine(fixture.SyncFolder, "Holiday", "seed.jpg")));
-            if (!synced) Dispose(); // xunit does not, when the constructor throws
-            Assert.True(synced);
-        }
-
-        public void Dispose()
-        {
-            if (_ui.IsAlive)
-            {
-                _context.CloseApplication();
-                _ui.Join(10000);
-            }
-            Program.ApplicationProperties.AppContext = null;
-            _server.Dispose();
-        }
+        public TrayTests(ProgramFixture fixture) : base(fixture) { }
 
         [Fact]
         public void FolderSiteHelpAndFeedbackGoToTheOpener()
@@ -177,16 +113,9 @@ namespace SkyPath.Tests
             Assert.False(Services.FileManager.IsEnabled);
         }
 
-        private MenuItem Item(string text)
-        {
-            var menu = (ContextMenu)typeof(TrayIconManager).GetField("_contextMenu", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(_context.TrayIcon);
-            return menu.MenuItems.Cast<MenuItem>().Single(i => i.Text == text);
-        }
-
         private void Click(MenuItem item)
         {
-            _window.Invoke((MethodInvoker)item.PerformClick);
+            UI(item.PerformClick);
         }
 
         /// <summary>
@@ -219,21 +148,6 @@ namespace SkyPath.Tests
         {
             var row = DB.FindImageByRelativePath(name, true);
             return row != null && !row.IsMediaIDNull();
-        }
-
-        private string Image(string name)
-        {
-            var path = Path.Combine(_fixture.Home, name);
-            using (var bitmap = new Bitmap(8, 8))
-                bitmap.Save(path, ImageFormat.Jpeg);
-            return path;
-        }
-
-        private static bool Until(Func<bool> done)
-        {
-            for (var i = 0; i < 300 && !done(); i++)
-                Thread.Sleep(100);
-            return done();
         }
     }
 }

@@ -24,73 +24,16 @@ namespace SkyPath.Tests
     /// stand-in); files are handed to the form's own drop handler.
     /// </summary>
     [Collection("Program")]
-    public class UploaderTests : IDisposable
+    public class UploaderTests : RunningProgram
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-        private readonly ProgramFixture _fixture;
-        private readonly SynoRiaStub _server;
-        private readonly string _opened;
-        private readonly Thread _ui;
-        private SkyPathApplicationContext _context;
-        private Control _invoker;
         private UploaderForm _form;
 
-        public UploaderTests(ProgramFixture fixture)
-        {
-            _fixture = fixture;
-            typeof(SyncManager).GetProperty("IsStoped").SetValue(Services.SyncManager, false);
-            Services.ImageService.Reset();
-            Services.ImageService.Logout();
-            Preferences.UserName = "demo";
-            Preferences.Password = "demo";
-            DB.DropDB();
-            Directory.Delete(fixture.SyncFolder, true);
-            Directory.CreateDirectory(fixture.SyncFolder);
-            Services.FileManager.Folder = fixture.SyncFolder;
-
-            var root = new DirectoryInfo(Path.GetDirectoryName(typeof(UploaderTests).Assembly.Location));
-            while (!Directory.Exists(Path.Combine(root.FullName, "stubs"))) root = root.Parent;
-            var bin = Path.Combine(root.FullName, "stubs", "bin");
-            var path = Environment.GetEnvironmentVariable("PATH");
-            if (!path.StartsWith(bin)) Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
-            _opened = Path.Combine(fixture.Home, "opened" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("SKYPATH_OPENED", _opened);
-
-            _server = new SynoRiaStub("--user demo:demo", "--seed-image \"demo:" + Image("seed.jpg") + ":Holiday\"");
-            var made = new ManualResetEventSlim();
-            _ui = new Thread(() =>
-            {
-                _invoker = new Control();
-                _invoker.CreateControl();
-                _context = new SkyPathApplicationContext();
-                Program.ApplicationProperties.AppContext = _context;
-                made.Set();
-                Application.Run(_context);
-            });
-            _ui.SetApartmentState(ApartmentState.STA);
-            _ui.IsBackground = true;
-            _ui.Start();
-            made.Wait();
-            Assert.True(Until(() => Services.ImageService.MediaState == ImageServiceMediaState.Syncronized
-                && File.Exists(Path.Combine(fixture.SyncFolder, "Holiday", "seed.jpg"))));
-        }
-
-        public void Dispose()
-        {
-            if (_ui.IsAlive)
-            {
-                _context.CloseApplication();
-                _ui.Join(10000);
-            }
-            Program.ApplicationProperties.AppContext = null;
-            _server.Dispose();
-        }
+        public UploaderTests(ProgramFixture fixture) : base(fixture) { }
 
         [Fact]
         public void DroppedImagesLandInTheirLibraryAndGiveTheirLinks()
         {
-            var menu = (ContextMenu)typeof(TrayIconManager).GetField("_contextMenu", Private).GetValue(_context.TrayIcon);
-            UI(menu.MenuItems.Cast<MenuItem>().Single(i => i.Text == Texts.TrayItem_ShowUploader).PerformClick);
+            UI(Item(Texts.TrayItem_ShowUploader).PerformClick);
             Assert.True(Until(() => (_form = (UploaderForm)typeof(Uploader).GetField("_form", Private).GetValue(Services.Uploader)) != null
                 && UI(() => _form.Visible)));
 
@@ -216,33 +159,6 @@ namespace SkyPath.Tests
         private T Field<T>(string name)
         {
             return (T)typeof(UploaderForm).GetField(name, Private).GetValue(_form);
-        }
-
-        private void UI(Action action)
-        {
-            _invoker.Invoke((MethodInvoker)(() => action()));
-        }
-
-        private T UI<T>(Func<T> get)
-        {
-            var result = default(T);
-            UI(() => { result = get(); });
-            return result;
-        }
-
-        private string Image(string name, ImageFormat format = null)
-        {
-            var path = Path.Combine(_fixture.Home, name);
-            using (var bitmap = new Bitmap(40, 30))
-                bitmap.Save(path, format ?? ImageFormat.Jpeg);
-            return path;
-        }
-
-        private static bool Until(Func<bool> done)
-        {
-            for (var i = 0; i < 300 && !done(); i++)
-                Thread.Sleep(100);
-            return done();
         }
     }
 }
