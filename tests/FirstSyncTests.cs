@@ -28,12 +28,8 @@ namespace SkyPath.Tests
         public void FirstSyncDownloadsTheAccountAndUploadsTheFolder()
         {
             var service = Services.ImageService;
-            service.Logout();
-            service.Reset();
-            DB.DropDB();
+            _fixture.Reset();
             var folder = _fixture.SyncFolder;
-            Services.FileManager.Folder = folder;
-            Directory.Delete(folder, true);
             Directory.CreateDirectory(Path.Combine(folder, "Trips"));
             File.WriteAllBytes(Path.Combine(folder, "mine.jpg"), new byte[] { 1, 2 });
             File.WriteAllBytes(Path.Combine(folder, "Trips", "beach.jpg"), new byte[] { 3, 4 });

@@ -1,4 +1,6 @@
+using BelveVo.Controller;
 using BelveVo.Controller.Settings;
+using BelveVo.Controller.SyncService;
 using BelveVo.Database;
 using System;
 using System.Diagnostics;
@@ -34,6 +36,21 @@ namespace SkyPath.Tests
             Storage.SetValue("Folder", SyncFolder);
             Directory.CreateDirectory(SyncFolder);
             DB.Init();
+        }
+
+        /// <summary>
+        /// Undoes what earlier tests leave: a stopped sync (the tray's Exit), a session, records and
+        /// files.
+        /// </summary>
+        public void Reset()
+        {
+            typeof(SyncManager).GetProperty("IsStoped").SetValue(Services.SyncManager, false);
+            Services.ImageService.Logout();
+            Services.ImageService.Reset();
+            DB.DropDB();
+            Directory.Delete(SyncFolder, true);
+            Directory.CreateDirectory(SyncFolder);
+            Services.FileManager.Folder = SyncFolder;
         }
 
         public void Dispose()

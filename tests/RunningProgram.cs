@@ -33,16 +33,9 @@ namespace SkyPath.Tests
         protected RunningProgram(ProgramFixture fixture)
         {
             _fixture = fixture;
-            // What earlier runs leave: a stopped sync, a session, records and files.
-            typeof(SyncManager).GetProperty("IsStoped").SetValue(Services.SyncManager, false);
-            Services.ImageService.Reset();
-            Services.ImageService.Logout();
+            fixture.Reset();
             Preferences.UserName = "demo";
             Preferences.Password = "demo";
-            DB.DropDB();
-            Directory.Delete(fixture.SyncFolder, true);
-            Directory.CreateDirectory(fixture.SyncFolder);
-            Services.FileManager.Folder = fixture.SyncFolder;
 
             var root = new DirectoryInfo(Path.GetDirectoryName(typeof(RunningProgram).Assembly.Location));
             while (!Directory.Exists(Path.Combine(root.FullName, "stubs"))) root = root.Parent;

@@ -41,15 +41,8 @@ namespace SkyPath.Tests
                 typeof(SkyPathApplicationContext).GetProperty("TrayIcon").SetValue(context, tray);
                 Program.ApplicationProperties.AppContext = context;
             }
-            // What earlier tests leave: a stopped sync (the tray's Exit), a session, records and files.
-            typeof(SyncManager).GetProperty("IsStoped").SetValue(Services.SyncManager, false);
-            Services.ImageService.Logout();
-            Services.ImageService.Reset();
-            DB.DropDB();
+            fixture.Reset();
             _folder = fixture.SyncFolder;
-            Services.FileManager.Folder = _folder;
-            Directory.Delete(_folder, true);
-            Directory.CreateDirectory(_folder);
 
             var seeds = Path.Combine(fixture.Home, "TwoWaySeeds");
             Directory.CreateDirectory(seeds);
