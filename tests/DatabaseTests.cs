@@ -14,7 +14,7 @@ namespace SkyPath.Tests
 
         public DatabaseTests(ProgramFixture fixture)
         {
-            // Rebuilding over the rows a previous test left also proves DropDB works on a used file.
+            // Rebuilding over the tables DB.Init made also proves DropDB works on a used file.
             DB.DropDB();
         }
 

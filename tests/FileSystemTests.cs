@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using Xunit;
@@ -140,7 +141,10 @@ namespace SkyPath.Tests
         {
             Manager.IsEnabled = true;
             Directory.CreateDirectory(Full(P("New", "Deep")));
-            File.WriteAllText(Full(P("New", "a.jpg")), "x");
+            // Mono's watcher misses a file made in a new folder before it watches that folder, which
+            // it starts on its own thread: files are made there until the monitor holds one.
+            for (var i = 0; !SpinWait.SpinUntil(HoldsAFileOfNew, 500); i++)
+                File.WriteAllText(Full(P("New", "a" + i + ".jpg")), "x");
             File.WriteAllText(Full(P(P("New", "Deep"), "b.jpg")), "x");
             File.WriteAllText(Full("r.jpg"), "x");
             File.WriteAllText(Full(".hidden.jpg"), "x");
@@ -148,7 +152,15 @@ namespace SkyPath.Tests
 
             WaitFor(() => { lock (_new) return _new.Count >= 2; });
             Assert.Equal(new[] { "New", "r.jpg" }, _new[0].OrderBy(x => x));
-            Assert.Equal(new[] { P("New", "a.jpg") }, _new[1]);
+            Assert.NotEmpty(_new[1]);
+            Assert.All(_new[1], x => Assert.Equal("New", Path.GetDirectoryName(x)));
+        }
+
+        private static bool HoldsAFileOfNew()
+        {
+            var monitor = typeof(FileSystemManager).GetField("_monitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Manager);
+            var created = (List<IFileSystemObject>)typeof(FileSystemMonitor).GetField("_createdCollection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(monitor);
+            lock (created) return created.Any(x => Path.GetDirectoryName(x.PathName) == "New");
         }
 
         [Fact]

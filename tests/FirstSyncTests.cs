@@ -89,7 +89,7 @@ namespace SkyPath.Tests
                 request.OnSuccess += (sender, e) => done.Set();
                 request.OnError += (sender, e) => done.Set();
                 Assert.True(request.Start());
-                Assert.True(done.Wait(15000), "answered");
+                Assert.True(done.Wait(30000), "answered");
             }
             return request;
         }

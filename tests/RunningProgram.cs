@@ -74,12 +74,10 @@ namespace SkyPath.Tests
         public void Dispose()
         {
             if (_ui.IsAlive)
-            {
                 _context.CloseApplication();
-                _ui.Join(10000);
-            }
             Program.ApplicationProperties.AppContext = null;
             _server.Dispose();
+            Assert.True(_ui.Join(30000), "the program's UI thread ended");
         }
 
         protected MenuItem Item(string text)

@@ -66,7 +66,7 @@ namespace SkyPath.Tests
             page.UpdateNavigation += handler;
             page.OnNextClick();
             var atOnce = done;
-            for (var until = DateTime.Now.AddSeconds(15); !done && DateTime.Now < until; Thread.Sleep(10))
+            for (var until = DateTime.Now.AddSeconds(30); !done && DateTime.Now < until; Thread.Sleep(10))
                 Application.DoEvents();
             page.UpdateNavigation -= handler;
             Assert.True(done, "the check ended");

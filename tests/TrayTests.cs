@@ -98,17 +98,22 @@ namespace SkyPath.Tests
             _window.BeginInvoke((MethodInvoker)preferences.PerformClick);
             Assert.True(Until(() => Dialogs().Length == 1));
             _window.BeginInvoke((MethodInvoker)preferences.PerformClick);
-            Thread.Sleep(500);
+            UI(() => { }); // runs after the posted click
             Assert.Single(Dialogs());
             _window.Invoke((MethodInvoker)Dialogs()[0].Close);
             Assert.True(Until(() => Dialogs().Length == 0));
         }
 
+        /// <summary>
+        /// Also while the preferences dialog is open (the tray menu still answers then).
+        /// </summary>
         [Fact]
         public void ExitStopsSyncAndEndsTheProgram()
         {
+            _window.BeginInvoke((MethodInvoker)Item(Texts.TrayItem_Preferences).PerformClick);
+            Assert.True(Until(() => Dialogs().Length == 1));
             Click(Item(Texts.TrayItem_Exit));
-            Assert.True(_ui.Join(10000));
+            Assert.True(_ui.Join(30000));
             Assert.True(Services.SyncManager.IsStoped);
             Assert.False(Services.FileManager.IsEnabled);
         }

@@ -118,8 +118,14 @@ namespace BelveVo.Controller
 		{
 			using (var wizard = new WizardForm(new AccountPage()))
 			{
-				if (wizard.ShowDialog() != DialogResult.OK)
+				if (wizard.ShowDialog() != DialogResult.OK || _closing)
+				{
+					// Under Mono an Exit clicked while a dialog is open does not end the program's
+					// loop: it is ended once the dialog is closed.
+					if (_closing)
+						Application.ExitThread();
 					return false;
+				}
 			}
 			JustSetupAccount = true;
 			return true;
@@ -145,6 +151,8 @@ namespace BelveVo.Controller
 			FileManager.IsEnabled = false;
 			SyncManager.SyncStop();
 			ImageService.Stop();
+			if (_preferences != null)
+				_preferences.Close();
 			ExitThread();
 		}
 
@@ -208,6 +216,10 @@ namespace BelveVo.Controller
 				_preferences.Dispose();
 				_preferences = null;
 			}
+			// Under Mono an Exit clicked while the dialog is open does not end the program's loop:
+			// CloseApplication closes the dialog and the loop is ended here.
+			if (_closing)
+				Application.ExitThread();
 		}
 
 		private void OnShowHelp(object sender, EventArgs e)
