@@ -101,7 +101,7 @@ namespace SkyPath.Tests
             FirstSyncTests.Answer(new UploadMedia(upload, _userId, 0));
 
             Services.SyncManager.Sync(true);
-            Until(() => File.Exists(Local("b.jpg")) && !File.Exists(Local("a.jpg"))
+            Until(() => File.Exists(Local("b.jpg")) && File.ReadAllBytes(Local("b.jpg")).Length > 0 && !File.Exists(Local("a.jpg"))
                         && File.Exists(Local("Holiday", "t.jpg")) && !Directory.Exists(Local("Trip")));
             Assert.Equal(new byte[] { 4 }, File.ReadAllBytes(Local("b.jpg")));
         }

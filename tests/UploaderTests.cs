@@ -79,7 +79,7 @@ namespace SkyPath.Tests
             Click("OnUnselectAllClick");
             Assert.Equal(0, UI(() => box.SelectionLength));
             Click("OnMyAccountButtonClicked");
-            Assert.True(Until(() => File.Exists(_opened)));
+            Assert.True(Until(() => File.Exists(_opened) && File.ReadAllText(_opened).EndsWith("\n")));
             Assert.Equal(Services.ImageService.GetUserWebSiteUrl(), File.ReadAllLines(_opened).Last());
             Click("OnClearClick");
             Assert.Empty(Links());
