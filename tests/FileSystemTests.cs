@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using System.Threading;
 using Xunit;
 
@@ -31,21 +30,12 @@ namespace SkyPath.Tests
 
         /// <summary>
         /// The monitor holds its batches until the image service is synchronized, and notes renames
-        /// in the tray's list: without a running program, the context and its tray are made without
-        /// their constructors (which would start everything) and only get that list.
+        /// in the tray's list (ProgramFixture.ContextWithoutProgram).
         /// </summary>
         public FileSystemTests(ProgramFixture fixture)
         {
             _fixture = fixture;
-            if (Program.ApplicationProperties.AppContext == null)
-            {
-                _fakeContext = true;
-                var tray = (TrayIconManager)FormatterServices.GetUninitializedObject(typeof(TrayIconManager));
-                typeof(TrayIconManager).GetProperty("RenamedFiles").SetValue(tray, new List<string>());
-                var context = (SkyPathApplicationContext)FormatterServices.GetUninitializedObject(typeof(SkyPathApplicationContext));
-                typeof(SkyPathApplicationContext).GetProperty("TrayIcon").SetValue(context, tray);
-                Program.ApplicationProperties.AppContext = context;
-            }
+            _fakeContext = ProgramFixture.ContextWithoutProgram();
             Services.ImageService.SetSynchronizedStatus();
 
             _root = Path.Combine(fixture.Home, "FileSystemTests" + Guid.NewGuid().ToString("N"));

@@ -3,9 +3,11 @@ using BelveVo.Controller.Settings;
 using BelveVo.Controller.SyncService;
 using BelveVo.Database;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Runtime.Serialization;
 using Xunit;
 
 // The program's services are process-wide singletons, so the tests run one at a time.
@@ -51,6 +53,23 @@ namespace SkyPath.Tests
             Directory.Delete(SyncFolder, true);
             Directory.CreateDirectory(SyncFolder);
             Services.FileManager.Folder = SyncFolder;
+        }
+
+        /// <summary>
+        /// Without a running program, a context and tray made without their constructors (which
+        /// would start everything), holding only the tray's list of renamed files that the monitor
+        /// writes; true when one was set.
+        /// </summary>
+        public static bool ContextWithoutProgram()
+        {
+            if (Program.ApplicationProperties.AppContext != null)
+                return false;
+            var tray = (TrayIconManager)FormatterServices.GetUninitializedObject(typeof(TrayIconManager));
+            typeof(TrayIconManager).GetProperty("RenamedFiles").SetValue(tray, new List<string>());
+            var context = (SkyPathApplicationContext)FormatterServices.GetUninitializedObject(typeof(SkyPathApplicationContext));
+            typeof(SkyPathApplicationContext).GetProperty("TrayIcon").SetValue(context, tray);
+            Program.ApplicationProperties.AppContext = context;
+            return true;
         }
 
         public void Dispose()

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Threading;
 using Xunit;
 
@@ -30,17 +29,8 @@ namespace SkyPath.Tests
         public TwoWaySyncTests(ProgramFixture fixture)
         {
             _fixture = fixture;
-            // The monitor notes renames in the tray's list; without a running program the context
-            // gets only that list (as in FileSystemTests).
-            if (Program.ApplicationProperties.AppContext == null)
-            {
-                _fakeContext = true;
-                var tray = (TrayIconManager)FormatterServices.GetUninitializedObject(typeof(TrayIconManager));
-                typeof(TrayIconManager).GetProperty("RenamedFiles").SetValue(tray, new List<string>());
-                var context = (SkyPathApplicationContext)FormatterServices.GetUninitializedObject(typeof(SkyPathApplicationContext));
-                typeof(SkyPathApplicationContext).GetProperty("TrayIcon").SetValue(context, tray);
-                Program.ApplicationProperties.AppContext = context;
-            }
+            // The monitor notes renames in the tray's list.
+            _fakeContext = ProgramFixture.ContextWithoutProgram();
             fixture.Reset();
             _folder = fixture.SyncFolder;
 
