@@ -61,6 +61,11 @@ namespace SkyPath.Tests
                 Assert.Equal(300000, Get<System.Timers.Timer>(Services.SyncManager, "_timer").Interval);
                 Assert.NotNull(Registry.CurrentUser.OpenSubKey(RunKey).GetValue(Application.ProductName));
 
+                // A cleared limit box keeps the stored limit.
+                Get<TextBox>(bandwidth, "txtBoxUploadLimit").Text = "";
+                apply.PerformClick();
+                Assert.Equal(20, Settings.UploadBandwidth);
+
                 Get<TextBox>(bandwidth, "txtBoxUploadLimit").Text = "30";
                 Get<Button>(form, "btnCancel").PerformClick();
             }

@@ -97,11 +97,18 @@ namespace SkyPath.Tests
             // moves at once go through both branches (delete first, create first).
             var names = Enumerable.Range(0, 6).Select(i => "p" + i + ".jpg").ToList();
             foreach (var name in names) Known(name);
+            // A known folder moved out and back in comes as its delete, then its create.
+            Directory.CreateDirectory(Full("Album"));
+            _rows.Add(DB.InsertNewFolderLocally("Album").ID);
             Manager.IsEnabled = true;
+            var away = Path.Combine(_fixture.Home, "Album" + Guid.NewGuid().ToString("N"));
+            Directory.Move(Full("Album"), away);
+            Assert.True(SpinWait.SpinUntil(() => Holds("_deletedCollection", x => x.PathName == "Album"), 20000));
+            Directory.Move(away, Full("Album"));
             foreach (var name in names) File.Move(Full(name), Full(P("Trip", name)));
 
-            WaitFor(() => { lock (_updated) return _updated.Count >= names.Count; });
-            Assert.Equal(names.Select(n => P("Trip", n) + "<-" + n).OrderBy(x => x), _updated.OrderBy(x => x));
+            WaitFor(() => { lock (_updated) return _updated.Count >= names.Count + 1; });
+            Assert.Equal(names.Select(n => P("Trip", n) + "<-" + n).Concat(new[] { "Album<-Album" }).OrderBy(x => x), _updated.OrderBy(x => x));
             Assert.Empty(_new.SelectMany(x => x));
             Assert.Empty(_deleted);
         }
@@ -133,7 +140,7 @@ namespace SkyPath.Tests
             Directory.CreateDirectory(Full(P("New", "Deep")));
             // Mono's watcher misses a file made in a new folder before it watches that folder, which
             // it starts on its own thread: files are made there until the monitor holds one.
-            for (var i = 0; !SpinWait.SpinUntil(HoldsAFileOfNew, 500); i++)
+            for (var i = 0; !SpinWait.SpinUntil(() => Holds("_createdCollection", x => Path.GetDirectoryName(x.PathName) == "New"), 500); i++)
                 File.WriteAllText(Full(P("New", "a" + i + ".jpg")), "x");
             File.WriteAllText(Full(P(P("New", "Deep"), "b.jpg")), "x");
             File.WriteAllText(Full("r.jpg"), "x");
@@ -146,11 +153,14 @@ namespace SkyPath.Tests
             Assert.All(_new[1], x => Assert.Equal("New", Path.GetDirectoryName(x)));
         }
 
-        private static bool HoldsAFileOfNew()
+        /// <summary>
+        /// True when the monitor's queue (its field's name) holds a matching item.
+        /// </summary>
+        private static bool Holds(string queue, Func<IFileSystemObject, bool> match)
         {
             var monitor = typeof(FileSystemManager).GetField("_monitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Manager);
-            var created = (List<IFileSystemObject>)typeof(FileSystemMonitor).GetField("_createdCollection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(monitor);
-            lock (created) return created.Any(x => Path.GetDirectoryName(x.PathName) == "New");
+            var items = (List<IFileSystemObject>)typeof(FileSystemMonitor).GetField(queue, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(monitor);
+            lock (items) return items.Any(match);
         }
 
         [Fact]

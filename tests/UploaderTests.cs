@@ -40,6 +40,8 @@ namespace SkyPath.Tests
             var notes = Path.Combine(_fixture.Home, "notes.txt");
             File.WriteAllText(notes, "not an image");
             Drop(Image("sunset.jpg"), notes);
+            // The library's own copy, dropped while it is pending, is in the list already.
+            Drop(Path.Combine(_fixture.SyncFolder, "sunset.jpg"));
             Assert.True(Until(() => Links().Length == 1));
             // Opening the list refreshes it; Holiday came with the sync after the form was made.
             Click("OnLibraryComboBoxOpening");

@@ -187,7 +187,7 @@ namespace BelveVo.Controller
 			// Opens the folder containing the file, not the file itself; a name that cannot be
 			// resolved does nothing.
 			string fullFileName = FileManager.GetFullName(mi.Text);
-			DirectoryInfo di =  new FileInfo(fullFileName).Directory; 
+			DirectoryInfo di = fullFileName == null ? null : new FileInfo(fullFileName).Directory;
 
 			if (fullFileName == null || di == null)
 				return;

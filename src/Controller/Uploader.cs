@@ -56,8 +56,11 @@ namespace BelveVo.Controller
 
         private void Cleanup()
         {
-            uploadedFiles.Clear();
-            PendingFiles.Clear();
+            lock(Mutex)
+            {
+                uploadedFiles.Clear();
+                PendingFiles.Clear();
+            }
         }
 
         public void Init()
@@ -93,11 +96,14 @@ namespace BelveVo.Controller
                 Services.FileManager.Copy(fullPath, Form.Library, ref relativePath);
                 
                 var absPath = Path.Combine(Form.Library, relativePath);
+
+                // A file of the library itself is not copied, so dropping it again gives the
+                // same path; it is in the list already.
+                if (Form.Thumbnails.ContainsKey(absPath))
+                    return;
                 
                 Form.OnFilesPreparedToDownload(absPath);
 
-                // Dictionary.Add throws on a duplicate key, so dropping a file that is still
-                // pending fails here, inside the lock.
                 PendingFiles.Add(absPath, -1);
 
                 if(first)
@@ -209,6 +215,7 @@ namespace BelveVo.Controller
                 where Form.Thumbnails[info.Name].IsChecked
                 select info;
 
+            lock(Mutex)
             foreach(var info in filteredList)
             {
                 builder.AppendLine(FullUrl(info));

@@ -59,18 +59,20 @@ namespace BelveVo.Database
 
         /// <summary>
         /// Creates the singleton and builds the schema when it is new or when the preferences ask
-        /// for a rebuild. If that fails, the database file is renamed to ".dump" and the exception
-        /// is rethrown, so the next start begins with a fresh file.
+        /// for a rebuild. If that fails, the half-built instance is closed and dropped, the
+        /// database file is renamed to ".dump" and the exception is rethrown, so the next start
+        /// begins with a fresh file.
         /// </summary>
         public static bool Init()
         {
-            // This check runs outside the lock, so two threads that both see null can each go on
-            // to construct a DB.
+            // The unlocked check is the fast path; it is made again under the lock, so two threads
+            // that both see null do not each construct a DB.
             if (instance != null) return true;
             bool ml_entered = false;
             try
             {
                 System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                if (instance != null) return true;
 
                 instance = new DB();
                 if (instance.needDBUpdate) instance.DropAndCreate();
@@ -79,6 +81,7 @@ namespace BelveVo.Database
             catch (Exception ex)
             {
                 _logger.error(ex.ToString());
+                if (instance != null) { instance.Dispose(); instance = null; }
                 // File.Move throws if a ".dump" file is already there. That exception would then
                 // replace the original one.
                 if (System.IO.File.Exists(Preferences.DatabaseLocation)) System.IO.File.Move(Preferences.DatabaseLocation, Preferences.DatabaseLocation + ".dump");
@@ -230,13 +233,13 @@ namespace BelveVo.Database
 
 
         /// <summary>
-        /// Rebuilds the schema and reseeds the lookup tables. It runs without taking DB_Mutex.
+        /// Rebuilds the schema and reseeds the lookup tables, holding DB_Mutex.
         /// </summary>
         public static void DropDB()
         {
             if (instance == null) throw new NullReferenceException("DropDB. Database not initialized");
 
-            instance.DropAndCreate();
+            lock (DB_Mutex) instance.DropAndCreate();
             _logger.debug("Database dropped and re-created");
         }
 
@@ -648,6 +651,7 @@ namespace BelveVo.Database
                 // SQLite's count returns a 64-bit integer, so the unboxing cast to long is
                 // required; casting to int would throw.
                 long result = (long)dbExecutor.ExecuteScalar();
+                dbExecutor.Dispose();
 
                 return result == 0;
             }

@@ -197,7 +197,10 @@ namespace BelveVo.Controller.FileSystem
 
 
             // Each kind of change has its own timer, so a burst of events within 5 seconds goes to
-            // the listener as one batch.
+            // the listener as one batch. The timers of an earlier Start are let go first.
+            if (_createdTimer != null) _createdTimer.Dispose();
+            if (_deletedTimer != null) _deletedTimer.Dispose();
+            if (_renamedTimer != null) _renamedTimer.Dispose();
             _createdTimer = new Timer(WatchingPeriod);
             _createdTimer.Elapsed += OnCreatedTimerTick;
             _deletedTimer = new Timer(WatchingPeriod);
@@ -222,8 +225,8 @@ namespace BelveVo.Controller.FileSystem
 
 
         /// <summary>
-        /// The watchers are disposed and set to null, so the next Start creates new ones. The
-        /// timers and queues are only set to null, and Start creates new ones.
+        /// The watchers and timers are disposed and set to null, so the next Start creates new ones.
+        /// The queues are only set to null, and Start creates new ones.
         /// </summary>
         public void Stop()
         {
@@ -248,6 +251,9 @@ namespace BelveVo.Controller.FileSystem
                 _skyPathFolderWatcher = null;
             }
 
+            if (_createdTimer != null) _createdTimer.Dispose();
+            if (_deletedTimer != null) _deletedTimer.Dispose();
+            if (_renamedTimer != null) _renamedTimer.Dispose();
             _createdTimer = null;
             _deletedTimer = null;
             _renamedTimer = null;
@@ -313,7 +319,7 @@ namespace BelveVo.Controller.FileSystem
                 // A create whose name matches a queued delete is treated as a move: the delete is
                 // dropped and a rename from the old path is queued, so the image is not removed
                 // and uploaded again.
-                String name = foldersWatcher ? Path.GetDirectoryName(e.FullPath) : Path.GetFileName(e.FullPath);
+                String name = Path.GetFileName(e.FullPath);
                 // Matching uses Contains on the path, so any queued path that holds the name as a
                 // substring counts as a candidate.
                 Predicate<IFileSystemObject> deleteItemFinder = x => x.PathName.Contains(name);
@@ -601,8 +607,9 @@ namespace BelveVo.Controller.FileSystem
 
                     if (_listener != null) _listener.OnNew(new FileSystemListenerEventArgs(selectedForUpload));
                     // Only the held-back items stay queued, and the timer keeps running while any
-                    // are left.
-                    _createdCollection = notSelectedForUpload;
+                    // are left. The list itself stays, as the handlers lock on it.
+                    _createdCollection.Clear();
+                    _createdCollection.AddRange(notSelectedForUpload);
                     _createdTimer.Enabled = _createdCollection.Count > 0;
                 }
         }
@@ -654,7 +661,8 @@ namespace BelveVo.Controller.FileSystem
                     }
 
                     if (_listener != null) _listener.OnUpdated(new FileSystemListenerEventArgs(selectedForRename));
-                    _renamedCollection = notSelectedForRename;
+                    _renamedCollection.Clear();
+                    _renamedCollection.AddRange(notSelectedForRename);
                     _renamedTimer.Enabled = _renamedCollection.Count > 0;
                 }
         }

@@ -29,8 +29,10 @@ namespace BelveVo.Controller.Logger
 				{
 					if (_instance == null)
 					{
-						_instance = new LogWriter();
-						_instance.Open();
+						// Published only once open, so the fast path never finds it without its stream.
+						var writer = new LogWriter();
+						writer.Open();
+						_instance = writer;
 					}
 				}
 

@@ -41,7 +41,7 @@ namespace BelveVo.Controller.Settings
 		{
 			logger.debug("SetValue: " + path + name + "=" + value.toString());
 			Microsoft.Win32.RegistryKey key = root.CreateSubKey(path);
-			if(key != null) key.SetValue(name, value);
+			if(key != null) { key.SetValue(name, value); key.Close(); }
 		}
 
 		/// <summary>
@@ -63,7 +63,7 @@ namespace BelveVo.Controller.Settings
 				string path = pathAndName.Substring(0, pos);
 				path = path.Replace('.', '\\');
 				Microsoft.Win32.RegistryKey key = root.CreateSubKey(path);
-				if(key != null) key.SetValue(name, value);
+				if(key != null) { key.SetValue(name, value); key.Close(); }
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace BelveVo.Controller.Settings
 				path = path.Replace('.', '\\');
 				// Reading a dotted name creates its subkey if it does not exist.
 				Microsoft.Win32.RegistryKey key = root.CreateSubKey(path);
-				if (key != null) res = key.GetValue(name);
+				if (key != null) { res = key.GetValue(name); key.Close(); }
 			}
 			if(isLogEnabled) logger.debug("GetValue: " + pathAndName + "=" + res.toString());
 			return res;
@@ -103,7 +103,7 @@ namespace BelveVo.Controller.Settings
 				path = path.Replace('.', '\\');
 				// A missing subkey or value is ignored rather than thrown.
 				Microsoft.Win32.RegistryKey key = root.OpenSubKey(path, true);
-				if(key != null) key.DeleteValue(name, false);
+				if(key != null) { key.DeleteValue(name, false); key.Close(); }
 			}
 		}
 
@@ -111,7 +111,7 @@ namespace BelveVo.Controller.Settings
 		{
 			logger.debug("DeleteValue: " + path + name);
 			Microsoft.Win32.RegistryKey key = root.OpenSubKey(path, true);
-			if (key != null) key.DeleteValue(name, false);
+			if (key != null) { key.DeleteValue(name, false); key.Close(); }
 		}
 
 		/// <summary>

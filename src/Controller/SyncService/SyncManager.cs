@@ -52,10 +52,10 @@ namespace BelveVo.Controller.SyncService
 
         private void OnImageServerMediaStateChanged(object sender, ImageServiceMediaStateEventArgs e)
         {
-            if(ImageService.MediaState == ImageServiceMediaState.Syncronized)
+            if(ImageService.MediaState == ImageServiceMediaState.Syncronized && !IsStoped)
             {
                 // Periodic refresh starts only once the image service reports a synchronized
-                // state.
+                // state, and not while sync is paused or stopped.
                 StartRecurringRefresh();
             }
             
@@ -585,6 +585,11 @@ namespace BelveVo.Controller.SyncService
                     {
                         _logger.debug("file.PathName = " + file.PathName);
                         var entity = DB.FindImageByRelativePath(file.PathName, true);
+                        // A record waiting for its upload (a file dropped on the uploader while
+                        // this pass runs) is not on the server yet, and its upload is scheduled.
+                        if (entity != null && (entity.State == (long)DB.DB_FileObjectState.UploadPending
+                                               || entity.State == (long)DB.DB_FileObjectState.Uploading))
+                            continue;
                         if (entity != null)
                         {
                             _logger.debug("file was deleted remotely");
@@ -818,14 +823,14 @@ namespace BelveVo.Controller.SyncService
         #region ISyncManager Members
 
         /// <summary>
-        /// Unhooks the file events and drops the timer. The ImageService state-change handler stays
-        /// subscribed, and a later Syncronized event would then hit a null _timer.
+        /// Unhooks the file and ImageService state events and drops the timer.
         /// </summary>
         internal void Release()
         {
             FileManager.OnDeleted -= FileManager_OnDeleted;
             FileManager.OnNew -= FileManager_OnNew;
             FileManager.OnUpdated -= FileManager_OnUpdated;
+            ImageService.OnMediaStateChanged -= OnImageServerMediaStateChanged;
             _timer.Stop();
             _timer = null;
         }

@@ -55,7 +55,8 @@ namespace BelveVo.Controller.SynoRiaService
 
             if (fileJSONObject != null)     // is 2017 new API JSON
             {
-                string visibility = jsonObject[Resources.SkyPathSynoRiaVisibilityKey] as string;
+                string visibility = jsonObject.ContainsKey(Resources.SkyPathSynoRiaVisibilityKey)
+                                        ? jsonObject[Resources.SkyPathSynoRiaVisibilityKey] as string : null;
                 // An item counts as hidden unless its visibility is exactly the yes value. When
                 // visibility is absent, IsHidden stays false.
                 if (visibility != null) IsHidden = !visibility.Equals(Resources.SkyPathSynoRiaMediaYes);
@@ -120,9 +121,9 @@ namespace BelveVo.Controller.SynoRiaService
                 Hash = jsonObject[Resources.SkyPathSynoRiaMediaHashKey] as string;                   // don't have on bucket response
             }
 
-            // This runs for both formats, so FileName must be set by now. A reply in the newer
-            // format that lacks the image object leaves it null, and hashing then throws.
-            Bucket = GetBucket(this.FileName);
+            // This runs for both formats. A reply in the newer format that lacks the image object
+            // leaves FileName null, and then Bucket too.
+            if (this.FileName != null) Bucket = GetBucket(this.FileName);
         }
 
 

@@ -134,7 +134,7 @@ namespace BelveVo.View.Preferences
 
         private void btnMove_Click(object sender, EventArgs e)
         {
-            folderBrowserDialog.SelectedPath = folderBrowserDialog.SelectedPath;
+            folderBrowserDialog.SelectedPath = txtBoxFolderLocation.Text;
             if (folderBrowserDialog.ShowDialog() != DialogResult.OK)
                 return;
             bool valid = true;
@@ -144,7 +144,7 @@ namespace BelveVo.View.Preferences
             // empty.
             if (Directory.Exists(folder) && new DirectoryInfo(folder).GetFileSystemInfos().Length>0)
             {
-                if (folder.EndsWith("SkyPath")) {
+                if (Path.GetFileName(folder) == "SkyPath") {
                     valid = false;
                 } else {
                     folder = Path.Combine(folder, "SkyPath");

@@ -73,11 +73,11 @@ namespace BelveVo.View.Preferences
         {
             BelveVo.Controller.Settings.Preferences.IsDownloadBandwidthLimited = rdoDownloadLimit.Checked;
             // The number is stored even when "Don't limit" is checked. Text that isn't an integer,
-            // including empty text, makes Convert.ToInt32 throw FormatException.
-            BelveVo.Controller.Settings.Preferences.DownloadBandwidth = Convert.ToInt32(txtBoxDownloadLimit.Text);
+            // including empty text, keeps the stored number.
+            BelveVo.Controller.Settings.Preferences.DownloadBandwidth = txtBoxDownloadLimit.Text.toInt() ?? BelveVo.Controller.Settings.Preferences.DownloadBandwidth;
 
             BelveVo.Controller.Settings.Preferences.IsUploadBandwidthLimited = rdoUploadLimit.Checked;
-            BelveVo.Controller.Settings.Preferences.UploadBandwidth = Convert.ToInt32(txtBoxUploadLimit.Text);
+            BelveVo.Controller.Settings.Preferences.UploadBandwidth = txtBoxUploadLimit.Text.toInt() ?? BelveVo.Controller.Settings.Preferences.UploadBandwidth;
         }
 
         #endregion

@@ -17,10 +17,9 @@ namespace BelveVo.View.Uploader
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            // The border follows the clip rectangle, so a partial repaint outlines only the
-            // invalidated area.
+            // The border follows the panel's edge, also on a partial repaint.
             ControlPaint.DrawBorder(e.Graphics,
-                                        e.ClipRectangle,
+                                        ClientRectangle,
                                         borderColor, ButtonBorderStyle.Solid);
         }
     }

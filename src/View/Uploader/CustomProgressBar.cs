@@ -41,10 +41,10 @@ namespace BelveVo.View.Uploader
                     rect.Width = (int)(rect.Width * ((double)Value / Maximum));
                     if (rect.Width == 0) rect.Width = 1; // Can't draw rec with width of 0.
 
-                    // Color the chunks.
-                    var brush = new SolidBrush(UploaderForm.Green);
-                    // Starts at the inset, so a one-pixel edge of the bar stays unfilled.
-                    offscreen.FillRectangle(brush, inset, inset, rect.Width, rect.Height);
+                    // Color the chunks. Starts at the inset, so a one-pixel edge of the bar stays
+                    // unfilled.
+                    using (var brush = new SolidBrush(UploaderForm.Green))
+                        offscreen.FillRectangle(brush, inset, inset, rect.Width, rect.Height);
 
                     //paint the image onto the Displayed Control
                     e.Graphics.DrawImage(offscreenImage, 0, 0);

@@ -127,8 +127,8 @@ namespace BelveVo.View.Uploader
             if (!thumbClicked) return;
 
             // Moves at most one step per move event. With Space 100 and X 260, it steps right past
-            // x 360 and left below x 210.
-            if (Value < labels.Count - 1 && e.Location.X > X + Space)
+            // x 310 and left below x 210.
+            if (Value < labels.Count - 1 && e.Location.X > X + (Space / 2))
             {
                 Value += 1;
             }
@@ -167,15 +167,17 @@ namespace BelveVo.View.Uploader
                                                 new Point(X, SizeOf.Height + SizeOf.Triangle + SizeOf.Thumb),
                                                 new Point(X + SizeOf.Thumb, SizeOf.Height + SizeOf.Triangle)
                                             });
+            brush.Dispose();
         }
 
         private void DrawLabelsAndTriangles(Graphics graphics)
         {
+            var brush = new SolidBrush(UploaderForm.Orange);
             for (int i = 0; i < labels.Count; i++)
             {
                 // Same formula as X, applied to slot i.
                 var x = Space / 2 + 10 + i * Space;
-                graphics.FillPolygon(new SolidBrush(UploaderForm.Orange),
+                graphics.FillPolygon(brush,
                                      new Point[]
                                          {
                                              new Point(x - SizeOf.Triangle, SizeOf.Height + SizeOf.Triangle),
@@ -189,6 +191,7 @@ namespace BelveVo.View.Uploader
                 // to the bottom edge.
                 label.Top = ClientRectangle.Height - label.Height;
             }
+            brush.Dispose();
         }
 
         private void DrawScrollLine(Graphics graphics)
@@ -199,6 +202,7 @@ namespace BelveVo.View.Uploader
             graphics.FillPie(brush, SizeOf.Offset, SizeOf.Offset - 1, 2 * SizeOf.Triangle + SizeOf.Offset, SizeOf.Height, -90, -180);
             graphics.FillRectangle(brush, SizeOf.Triangle + SizeOf.Offset, SizeOf.Offset, ClientRectangle.Width - 2 * (SizeOf.Triangle + SizeOf.Offset), SizeOf.Height);
             graphics.FillPie(brush, ClientRectangle.Width - 2 * (SizeOf.Triangle + SizeOf.Offset), SizeOf.Offset - 1, 2 * SizeOf.Triangle + SizeOf.Offset, SizeOf.Height, 90, -180);
+            brush.Dispose();
         }
 
         #region ISupportInitialize Members

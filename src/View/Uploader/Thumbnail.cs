@@ -103,9 +103,9 @@ namespace BelveVo.View.Uploader
             if (!IsUploaded || !IsChecked)
                 return;
 
-            ControlPaint.DrawBorder(e.Graphics, e.ClipRectangle, UploaderForm.Green, ButtonBorderStyle.Solid);
+            ControlPaint.DrawBorder(e.Graphics, ClientRectangle, UploaderForm.Green, ButtonBorderStyle.Solid);
 
-            using (Bitmap image = new Bitmap(Resources.selected))
+            using (Bitmap image = Resources.selected)
             {
                 // Places the check mark flush with the bottom-right corner.
                 e.Graphics.DrawImage(image, Width - image.Width, Height - image.Height);

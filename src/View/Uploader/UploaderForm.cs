@@ -104,8 +104,9 @@ namespace BelveVo.View.Uploader
             Properties.Resources.OpenSans_Bold, Properties.Resources.OpenSans_BoldItalic
           })
       {
-        // The array is pinned only for the two calls below, so both must take the font data while
-        // inside the fixed block.
+        // GDI+ reads the font data whenever text is drawn with these fonts, so the array stays
+        // pinned for the life of the process.
+        GCHandle.Alloc(font, GCHandleType.Pinned);
         unsafe
         {
           fixed (byte* ptrFont = font)
@@ -251,7 +252,7 @@ namespace BelveVo.View.Uploader
 
     private static bool IsImage(string file)
     {
-      return new[] { "png", "jpg", "jpeg", "gif", "bmp" }.Any(file.ToLower().EndsWith);
+      return new[] { ".png", ".jpg", ".jpeg", ".gif", ".bmp" }.Any(file.ToLower().EndsWith);
     }
     #endregion
 
@@ -302,6 +303,7 @@ namespace BelveVo.View.Uploader
     {
       // Below 485 pixels wide, smaller fonts and narrower buttons are used so the bottom buttons
       // still fit.
+      var oldFonts = new[] { dropLabel1.Font, createAlbumBtn.Font, shareButton.Font, myAccountButton.Font };
       if (Width < 485)
       {
         dropLabel1.Font = new Font(FontFamilyRegular, 25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)), true);
@@ -326,6 +328,7 @@ namespace BelveVo.View.Uploader
         myAccountButton.Width = 110;
         buttonsPanel.Width = 115;
       }
+      foreach (var font in oldFonts) font.Dispose();
 
       // Repainted by hand because these panels draw themselves and are not fully redrawn by a
       // resize.
@@ -385,6 +388,7 @@ namespace BelveVo.View.Uploader
       if (OnClear != null)
         OnClear();
 
+      foreach (var thumbnail in Thumbnails.Values) thumbnail.Dispose();
       Thumbnails.Clear();
       thumbnailsPanel.Controls.Clear();
       imageThumbnailsPanel.Visible = false;

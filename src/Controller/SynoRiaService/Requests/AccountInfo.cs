@@ -48,13 +48,20 @@ namespace BelveVo.Controller.SynoRiaService.Requests
 				string limit = responseObject[Resources.SkyPathSynoRiaLimitKey] as string;
 
 				// Each field is read with "as string", so a non-string JSON value becomes null and
-				// Convert.ToInt32 turns it into 0; a string that is not a number throws here
-				// instead of reaching OnFailedRequest.
-				Data = new AccountInfoData (Convert.ToInt32 (version),
-				                            Convert.ToInt32 (status),
-				                            Convert.ToInt32 (count),
-				                            Convert.ToInt32 (limit)
-				);
+				// Convert.ToInt32 turns it into 0; a string that is not a number is a failure.
+				try
+				{
+					Data = new AccountInfoData (Convert.ToInt32 (version),
+					                            Convert.ToInt32 (status),
+					                            Convert.ToInt32 (count),
+					                            Convert.ToInt32 (limit)
+					);
+				} catch (FormatException)
+				{
+					_logger.error ("AccountInfo_OnSuccess: Can't parse response");
+					AccountInfo_OnError (this, e);
+					return;
+				}
 
 				// With no subscriber the result is only logged; Data is still set and can be read
 				// later.

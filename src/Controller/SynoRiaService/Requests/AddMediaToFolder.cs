@@ -136,10 +136,13 @@ namespace BelveVo.Controller.SynoRiaService.Requests
 					return;
 				}
 
+			} else
+			{
+				_logger.error ("AddMediaToFolder_OnSuccess: Can't parse response");
+				AddMediaToFolder_OnError (this, e);
+				return;
 			}
 
-			// A response that is not a JSON object skips all checks and still reaches
-			// OnSuccessRequest, with AddedMedias left null.
 			if (OnSuccessRequest == null)
 			{
 				_logger.error ("AddMediaToFolder_OnSuccess: subscribers are absent!");

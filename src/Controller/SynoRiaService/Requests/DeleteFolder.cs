@@ -63,8 +63,6 @@ namespace BelveVo.Controller.SynoRiaService.Requests
         {
             var response = JavaScriptConvert.DeserializeObject(e.ResponseString);
 
-            // A response that is not a JSON object skips the status check and is reported as
-            // success.
             if (response is JavaScriptObject)
             {
                 JavaScriptObject responseObject = response as JavaScriptObject;
@@ -78,6 +76,12 @@ namespace BelveVo.Controller.SynoRiaService.Requests
                     DeleteFolder_OnError(sender, e);
                     return;
                 }
+            }
+            else
+            {
+                _logger.error("DeleteFolder_OnSuccess: Can't parse response");
+                DeleteFolder_OnError(sender, e);
+                return;
             }
 
             if (OnSuccessRequest == null)

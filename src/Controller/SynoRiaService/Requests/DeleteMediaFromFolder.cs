@@ -83,7 +83,6 @@ namespace BelveVo.Controller.SynoRiaService.Requests
         private void DeleteMediaFromFolder_OnSuccess(object sender, WebResponseEventArgs e)
         {
             var obj = JavaScriptConvert.DeserializeObject(e.ResponseString);
-            // A reply that is not a JSON object skips the status check and is handled as success.
             if (obj is JavaScriptObject)
             {
                 var jsObj = obj as JavaScriptObject;
@@ -96,6 +95,12 @@ namespace BelveVo.Controller.SynoRiaService.Requests
                     DeleteMediaFromFolder_OnError(this, e);
                     return;
                 }
+            }
+            else
+            {
+                _logger.error("DeleteMediaFromFolder_OnSuccess: Can't parse response");
+                DeleteMediaFromFolder_OnError(this, e);
+                return;
             }
 
             if (OnSuccessRequest == null) _logger.error("DeleteMediaFromFolder_OnSuccess: subscribers are absent!");

@@ -48,8 +48,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
         void RenameFolder_OnSuccess(object sender, WebResponseEventArgs e)
         {
             var responseObject = JavaScriptConvert.DeserializeObject(e.ResponseString);
-            // A reply that does not parse as a JSON object is still reported as success; only an
-            // object whose status is not "true" fails.
+            // Only a JSON object whose status is "true" is a success.
             if (responseObject is JavaScriptObject)
             {
                 var jObject = responseObject as JavaScriptObject;
@@ -60,6 +59,12 @@ namespace BelveVo.Controller.SynoRiaService.Requests
                     RenameFolder_OnError(this, e);
                     return;
                 }
+            }
+            else
+            {
+                _logger.error("RenameFolder_OnSuccess: Can't parse response");
+                RenameFolder_OnError(this, e);
+                return;
             }
 
             // The response args are forwarded as they are, so listeners can read the raw reply.

@@ -70,9 +70,13 @@ namespace BelveVo.Controller.SynoRiaService.Requests
 					RenameMedia_OnError (this, e);
 					return;
 				}
+			} else
+			{
+				_logger.error ("RenameMedia_OnSuccess: Can't parse response");
+				RenameMedia_OnError (this, e);
+				return;
 			}
 			
-			// A response that is not a JSON object is treated as success, not failure.
 			if (OnSuccessRequest == null)
 			{
 				_logger.error ("RenameFolder_OnSuccess: subscribers are absent!");

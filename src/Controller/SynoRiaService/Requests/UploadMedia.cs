@@ -122,6 +122,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
                 _logger.debug("Can't detect Content Type for " + extension + ". Default is \"application/octet-stream\"");
                 contentType = "application/octet-stream";
             }
+            if (rk != null) rk.Close();
 
             //get data to be sent
             StringBuilder sb = new StringBuilder();
