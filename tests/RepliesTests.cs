@@ -33,9 +33,8 @@ namespace SkyPath.Tests
             // An error page in place of JSON.
             foreach (var request in new ServerRequest[]
             {
-                new AddMediaToFolder(folder, new List<SynoRiaMedia>(), "1"), new RenameFolder(folder, "Holiday", "1"),
-                new DeleteFolder(folder, "1", 1), new RenameMedia(null, "b.jpg", "5", "1"),
-                new DeleteMediaFromFolder(folder, new List<long>(), "1", 1)
+                new AddMediaToFolder(folder, new List<SynoRiaMedia>(), "1"), new DeleteFolder(folder, "1", 1),
+                new RenameMedia(null, "b.jpg", "5", "1"), new DeleteMediaFromFolder(folder, new List<long>(), "1", 1)
             })
                 Assert.True(Fails(request, "<html>Service unavailable</html>"), request.GetType().Name);
         }

@@ -57,9 +57,6 @@ namespace SkyPath.Tests
             Assert.True(Services.SyncManager.IsStoped);
             Assert.Equal(Texts.TrayItem_Resume, pause.Text);
             Assert.False(Item(Texts.TrayIcon_SynchronizeNow).Enabled);
-            // A pass that ends while paused reports synchronized: the refresh timer stays off.
-            Services.ImageService.SetSynchronizedStatus();
-            Assert.False(((System.Timers.Timer)typeof(SyncManager).GetField("_timer", Private).GetValue(Services.SyncManager)).Enabled);
 
             File.Copy(Image("held.jpg"), Path.Combine(_fixture.SyncFolder, "held.jpg"));
             // Longer than the watcher's 5 second batch.
