@@ -43,7 +43,7 @@ namespace BelveVo.Controller.FileSystem
         private List<string> toDelete;
         private List<string> _filter;
         private string skyPathName;
-        private string ak;
+        private string _folder;
         private DateTime _lastCreated;
 
         public FileSystemMonitor()
@@ -63,10 +63,10 @@ namespace BelveVo.Controller.FileSystem
         }
         public string Folder
         {
-            get { return ak; }
+            get { return _folder; }
             set
             {
-                ak = value;
+                _folder = value;
             }
         }
         /// <summary>

@@ -30,19 +30,19 @@ namespace BelveVo.Controller.Logger
 		#endregion
 		internal string Category;
 		#region informations about program
-		private static string dn;
+		private static string companyName;
 
 		public static string CompanyName
 		{
-			get { return dn; }
-			set { dn = value; }
+			get { return companyName; }
+			set { companyName = value; }
 		}
-		private static string dp;
+		private static string productName;
 
 		public static string ProductName
 		{
-			get { return dp; }
-			set { dp = value; }
+			get { return productName; }
+			set { productName = value; }
 		}
 
 		#endregion
