@@ -43,8 +43,8 @@ namespace BelveVo.Controller.SynoRiaService
             // give Count = 3; any other value type leaves Count at 0.
             if (mediaListObject.ContainsKey(Resources.SkyPathSynoRiaCountKey))
             {
-                var Object = mediaListObject[Resources.SkyPathSynoRiaCountKey];
-                Count = System.Convert.ToInt32(Object);
+                var count = mediaListObject[Resources.SkyPathSynoRiaCountKey];
+                Count = System.Convert.ToInt32(count);
             }
             else
             {
@@ -60,14 +60,14 @@ namespace BelveVo.Controller.SynoRiaService
 
             if (mediaListObject.ContainsKey(Resources.SkyPathSpaceUsed))
             {
-                var Object = mediaListObject[Resources.SkyPathSpaceUsed];
-                SpaceUsed = System.Convert.ToInt32(Object);
+                var spaceUsed = mediaListObject[Resources.SkyPathSpaceUsed];
+                SpaceUsed = System.Convert.ToInt32(spaceUsed);
             }
 
             if (mediaListObject.ContainsKey(Resources.SkyPathSpaceLimit))
             {
-                var Object = mediaListObject[Resources.SkyPathSpaceLimit];
-                SpaceLimit = System.Convert.ToInt32(Object);
+                var spaceLimit = mediaListObject[Resources.SkyPathSpaceLimit];
+                SpaceLimit = System.Convert.ToInt32(spaceLimit);
             }
 
             BaseUrl = baseUrl;

@@ -161,8 +161,7 @@ namespace BelveVo.Controller.SynoRiaService
         private static String ToBase(string number, int startBase, int targetBase)
         {
             var decimalValue = ToBase10(number, startBase);
-            var result = FromBase10(decimalValue, targetBase);
-            return result;
+            return FromBase10(decimalValue, targetBase);
         }
 
 
@@ -174,24 +173,23 @@ namespace BelveVo.Controller.SynoRiaService
 
             // convert 9A to 154 etc...
             char[] chars = number.ToCharArray();
-            int m = chars.Length - 1;
-            int bs = startBase;
-            int x = 0;
+            int exponent = chars.Length - 1;
+            int value = 0;
 
             foreach (char c in chars)
             {
-                int v;
+                int digit;
                 if (char.IsNumber(c))
-                    v = int.Parse(c.ToString());
+                    digit = int.Parse(c.ToString());
                 else
-                    v = Convert.ToInt32(c) - 55;
+                    digit = Convert.ToInt32(c) - 55;
 
                 // The largest 4-character input, "FFFF", is 719835, which stays well inside int.
-                x += v * Convert.ToInt32(Math.Pow(bs, m));
-                m--;
+                value += digit * Convert.ToInt32(Math.Pow(startBase, exponent));
+                exponent--;
             }
 
-            return x;
+            return value;
         }
 
 
@@ -200,24 +198,22 @@ namespace BelveVo.Controller.SynoRiaService
             if (targetBase < 2 || targetBase > 36) return "";
             if (targetBase == 10) return number.ToString();
 
-            var B = targetBase;
-            var N = number;
             var result = "";
 
             // Each remainder is prepended, so the digits come out with the most significant first.
-            while (N >= B)
+            while (number >= targetBase)
             {
-                var R = (int)(N % B);
-                N = N / B;
-                if (R < 10)
-                    result = R.ToString() + result;
+                var remainder = number % targetBase;
+                number = number / targetBase;
+                if (remainder < 10)
+                    result = remainder.ToString() + result;
                 else
-                    result = Convert.ToChar(R + 55) + result;
+                    result = Convert.ToChar(remainder + 55) + result;
             }
-            if (N < 10)
-                result = N.ToString() + result;
+            if (number < 10)
+                result = number.ToString() + result;
             else
-                result = Convert.ToChar(N + 55) + result;
+                result = Convert.ToChar(number + 55) + result;
 
             return result;
         }
