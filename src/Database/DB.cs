@@ -68,10 +68,10 @@ namespace BelveVo.Database
             // The unlocked check is the fast path; it is made again under the lock, so two threads
             // that both see null do not each construct a DB.
             if (instance != null) return true;
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 if (instance != null) return true;
 
                 instance = new DB();
@@ -89,7 +89,7 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
@@ -195,10 +195,10 @@ namespace BelveVo.Database
         static public void Release()
         {
             if (instance == null || instance.connection == null) return; //not initialized
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
 
                 instance.connection.Close();
                 instance.connection = null;
@@ -208,7 +208,7 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
 
         }
@@ -222,8 +222,8 @@ namespace BelveVo.Database
                 // image id is ORed into the lower 32. For example, serverID 3 and imageID 5 give 3
                 // << 32 | 5 = 12884901893. The image id must fit in 32 bits, otherwise its high
                 // bits mix with the server id.
-                long by = ((long)serverID) << 32;
-                return by | imageID;
+                long serverPart = ((long)serverID) << 32;
+                return serverPart | imageID;
             }
             else
             {
@@ -252,10 +252,10 @@ namespace BelveVo.Database
         {
             if (instance == null) throw new NullReferenceException("UpdateMedia. Database not initialized");
             if (data.RowState != DataRowState.Modified) return data; //terminate. entity was not modified
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("Update Media called for Media: id={0}", data.ID);
                 instance.manager.EntityTableAdapter.Update(data);
 
@@ -263,7 +263,7 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
@@ -303,10 +303,10 @@ namespace BelveVo.Database
             if (instance == null) throw new NullReferenceException("InsertNewFolder. Database not initialized");
             long? mediaid = getMediaID(ServerID, FolderID);
 
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
 
                 int result;
                 // An insert count of 0 is reported as null rather than thrown.
@@ -322,7 +322,7 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
@@ -335,10 +335,10 @@ namespace BelveVo.Database
             if (instance == null) throw new NullReferenceException("InsertNewImage. Database not initialized");
             long? mediaid = getMediaID(ServerID, ImageID);
 
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 int result;
                 result = instance.manager.EntityTableAdapter.Insert(LocalName, RemoteName, (long)DB_FileObjectType.File, (long)state, LocalSize, RemoteSize, mediaid, FolderID);
 
@@ -354,24 +354,24 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
         public static SkypathDataSet.EntityRow FindFolderByName(string pathName)
         {
             if (instance == null) throw new NullReferenceException("FindFolderByName. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("FindFolderByRelativePath called for pathname: {0}", pathName);
                 var table = instance.manager.EntityTableAdapter.GetDataByLocalNameAndType(pathName, (int)DB_FileObjectType.Folder);
                 return table.Count > 0 ? table[0] : null;
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
 
         }
@@ -379,10 +379,10 @@ namespace BelveVo.Database
         public static SkypathDataSet.EntityRow FindImageByRelativePath(string pathName, bool local)
         {
             if (instance == null) throw new NullReferenceException("FindImageByRelativePath. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("FindImageByRelativePath called for pathname: {0}, {1}", pathName, local ? "locally" : "remotely");
                 SkypathDataSet.EntityDataTable table;
                 if (local) table = instance.manager.EntityTableAdapter.GetFileDataByLocalName(pathName);
@@ -391,24 +391,24 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
         public static SkyPath.SkypathDataSet.EntityRow FindMediaByID(Int64 id)
         {
             if (instance == null) throw new NullReferenceException("FindMediaByID. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("FindMediaByID called for Media: id={0}", id);
                 var table = instance.manager.EntityTableAdapter.GetDataByID(id);
                 return table.Count > 0 ? table[0] : null;
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
@@ -443,42 +443,42 @@ namespace BelveVo.Database
         public static void DeleteMediaByID(Int64 id)
         {
             if (instance == null) throw new NullReferenceException("DeleteMediaByID. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("DeleteMediaByID called for Media: id={0}", id);
                 instance.manager.EntityTableAdapter.Delete(id);
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
         public static void DeleteMediaByFolderID(Int64 id)
         {
             if (instance == null) throw new NullReferenceException("DeleteMediaByFolderID. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("DeleteMediaByFolderIDcalled for folder: id={0}", id);
                 instance.manager.EntityTableAdapter.DeleteEntriesByFolderID(id);
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
         public static SkypathDataSet.EntityRow FindFolderByID(long folderID)
         {
             if (instance == null) throw new NullReferenceException("FindFolderByID. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("FindFolderByID called for Folder: folderID={0}", folderID);
                 var table = instance.manager.EntityTableAdapter.GetDataByFolderID(folderID, (long)DB_FileObjectType.Folder);
                 return table.Count > 0 ? table[0] : null;
@@ -486,7 +486,7 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
@@ -494,17 +494,17 @@ namespace BelveVo.Database
         public static SkypathDataSet.EntityDataTable FindMediaByFolderID(long folderID)
         {
             if (instance == null) throw new NullReferenceException("FindMediaByFolderID. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("FindMediaByFolderID called for Folder: folderID={0}", folderID);
                 return instance.manager.EntityTableAdapter.GetDataByFolderID(folderID, (long)DB_FileObjectType.File);
 
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
@@ -516,10 +516,10 @@ namespace BelveVo.Database
         public static bool GetActualFolderName(long folderID, ref string oldName)
         {
             if (instance == null) throw new NullReferenceException("GetActualFolderName. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("GetActualFolderName called for Folder: folderID={0}", folderID);
 
                 oldName = null;
@@ -541,7 +541,7 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
@@ -555,10 +555,10 @@ namespace BelveVo.Database
         public static bool UpdateMediasFolderName(long folderID, string oldName, string newName)
         {
             if (instance == null) throw new NullReferenceException("UpdateMediasFolderName. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("UpdateMediasFolderName called for Folder: folderID={0}, newName={1}", folderID, newName);
 
                 var slashString = System.IO.Path.DirectorySeparatorChar.ToString();
@@ -576,24 +576,24 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
         public static SkypathDataSet.EntityRow FindMediaByMediaID(Int64 serverID, Int64 ImageID)
         {
             if (instance == null) throw new NullReferenceException("FindMediaByMediaID. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.trace("FindMediaByMediaID called for Media: imageID={0}, serverId={1}", ImageID, serverID);
                 var table = instance.manager.EntityTableAdapter.GetDataByMediaID(getMediaID(serverID, ImageID));
                 return table.Count > 0 ? table[0] : null;
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
@@ -606,10 +606,10 @@ namespace BelveVo.Database
         public static void DeleteUnfinishedJobs()
         {
             if (instance == null) throw new NullReferenceException("DeleteUnfinishedJobs. Database not initialized");
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
                 _logger.debug("DeleteUnfinishedJobs called");
                 instance.manager.EntityTableAdapter.DeleteEntitiesNotInStates((long)DB_FileObjectState.Ready,
                     (long)DB_FileObjectState.Invalid,
@@ -622,7 +622,7 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
         }
 
@@ -634,11 +634,11 @@ namespace BelveVo.Database
         /// </summary>
         public static bool AllMediaSynced(long folderId)
         {
-            bool ml_entered = false;
+            bool lockTaken = false;
             try
             {
 
-                System.Threading.Monitor.Enter(DB_Mutex, ref ml_entered);
+                System.Threading.Monitor.Enter(DB_Mutex, ref lockTaken);
 
                 var dbExecutor = instance.manager.EntityTableAdapter.Connection.CreateCommand();
                         // The type value is joined into the SQL text, but the folder id is passed
@@ -657,7 +657,7 @@ namespace BelveVo.Database
             }
             finally
             {
-                if (ml_entered) System.Threading.Monitor.Exit(DB_Mutex);
+                if (lockTaken) System.Threading.Monitor.Exit(DB_Mutex);
             }
 
         }
