@@ -332,7 +332,7 @@ namespace BelveVo.Controller
 			// A negative position or a zero total gives -1, meaning no percentage; e.g. 512 of
 			// 2048 gives 25.
 			if (e.Position >= 0 && e.Total > 0)
-				percent = ((double)e.Position / (double)e.Total) * 100;
+				percent = ((double)e.Position / e.Total) * 100;
 
 			UpdateStateView(ImageService.State, e.Data, e.File, percent);
 		}

@@ -185,7 +185,7 @@ namespace BelveVo.Controller
                UploadedImageInfo info = new UploadedImageInfo();
                // Formatted with the invariant culture so the server id in links does not depend on
                // the user's regional settings.
-               info.ServerId = DB.GetImageServerID((SkypathDataSet.EntityRow)image).Value
+               info.ServerId = DB.GetImageServerID(image).Value
                    .ToString(System.Globalization.CultureInfo.InvariantCulture);
                info.Bucket = SynoRiaMedia.GetBucket(image.RemoteName);
                info.RemoteName = image.RemoteName;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Timers;
 using BelveVo.Controller.Events;
 using BelveVo.Controller.Logger;
+using BelveVo.Controller.SynoRiaService;
 using BelveVo.Database;
 using SkyPath;
 using SkyPath.Properties;
@@ -566,7 +567,7 @@ namespace BelveVo.Controller.FileSystem
         private void OnCreatedTimerTick(object sender, ElapsedEventArgs e)
         {
             // Not to call this event in onother internal call.
-            if (ImageService.MediaState != global::BelveVo.Controller.SynoRiaService.ImageServiceMediaState.Syncronized) return;
+            if (ImageService.MediaState != ImageServiceMediaState.Syncronized) return;
 
             lock (toDelete) lock (_createdCollection)
                 {
@@ -617,7 +618,7 @@ namespace BelveVo.Controller.FileSystem
         private void OnDeletedTimerTick(object sender, ElapsedEventArgs e)
         {
             // Not to call this event in onother internal call.
-            if (ImageService.MediaState != global::BelveVo.Controller.SynoRiaService.ImageServiceMediaState.Syncronized) return;
+            if (ImageService.MediaState != ImageServiceMediaState.Syncronized) return;
 
             lock (_deletedCollection)
             {
@@ -632,7 +633,7 @@ namespace BelveVo.Controller.FileSystem
         private void OnRenamedTimerTick(object sender, ElapsedEventArgs e)
         {
             // Not to call this event in onother internal call.
-            if (ImageService.MediaState != global::BelveVo.Controller.SynoRiaService.ImageServiceMediaState.Syncronized) return;
+            if (ImageService.MediaState != ImageServiceMediaState.Syncronized) return;
 
             lock (_createdCollection) lock (_renamedCollection)
                 {

@@ -54,8 +54,7 @@ namespace BelveVo.Controller.Settings
 		/// </summary>
 		public static string toPath(this string str)
 		{
-			String dir = "";
-			dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\BelveVo";
+			String dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\BelveVo";
 
 			DirectoryInfo dbDir = new DirectoryInfo(dir);
 			if (!dbDir.Exists)

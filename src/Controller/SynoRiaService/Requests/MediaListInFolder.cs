@@ -86,7 +86,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
                         var files = obj as JavaScriptArray;
                         // Entries that are not JSON objects are skipped, so the list can end up
                         // shorter than Count.
-                        foreach (var file in (files as List<object>))
+                        foreach (var file in files)
                             if (file is JavaScriptObject)
                                 Data.MediaList.Add(new SynoRiaMedia(file as JavaScriptObject));
                     }

@@ -88,7 +88,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
                 if (status != null)
                     if (status.Equals("1"))
                     {
-                        var media = new SynoRiaMedia(result as JavaScriptObject);
+                        var media = new SynoRiaMedia(json);
                         if (OnSuccessRequest != null)
                             OnSuccessRequest(sender, new SynoRiaMediaEventArgs(media));
                         return;
