@@ -139,7 +139,7 @@ namespace SkyPath.Tests
 
         private void SetSize(int size)
         {
-            var slider = Field<CustomTrackBar>("imageSizeTrackBack");
+            var slider = Field<CustomTrackBar>("imageSizeTrackBar");
             UI(() =>
             {
                 typeof(CustomTrackBar).GetProperty("Value").SetValue(slider, size);

@@ -107,8 +107,8 @@ namespace BelveVo.Controller
 			_contextMenu.MenuItems.Add(_recentFilesMenuItem);
 
 			// Each separator is a clone, because one MenuItem can belong to only one menu.
-			MenuItem s1 = separator.CloneMenu();
-			_contextMenu.MenuItems.Add(s1);
+			MenuItem usedSpaceSeparator = separator.CloneMenu();
+			_contextMenu.MenuItems.Add(usedSpaceSeparator);
 
 			_usedSpace = new MenuItem {Enabled = false};
 			_contextMenu.MenuItems.Add(_usedSpace);
@@ -155,8 +155,8 @@ namespace BelveVo.Controller
 			ImageService.OnRequestSucceed += (sender, e) => EventFire.FireAsync(this, e, OnRecentFilesListChanged);
 
 			// These items are shown only while the service is connected, see
-			// UpdateItemsVisibility; s1 is the separator before the used-space line.
-			_accountDepended = new MenuItem[] {launchSiteMenuItem, _syncNowMenuItem, _pauseResumeMenuItem, _recentFilesMenuItem, s1, _usedSpace};
+			// UpdateItemsVisibility.
+			_accountDepended = new MenuItem[] {launchSiteMenuItem, _syncNowMenuItem, _pauseResumeMenuItem, _recentFilesMenuItem, usedSpaceSeparator, _usedSpace};
 
 			_recentFiles = new List<Tuple<string, ImageServiceMediaState>>(RecentFilesMaxCount);
 		}

@@ -442,7 +442,7 @@ namespace BelveVo.Controller.SyncService
                                 // Media listed only inside a folder are added to the top-level
                                 // list, and server plus id guards against duplicates. The media
                                 // pass therefore covers foldered and root media alike.
-                                var media = mediaList.MediaList.Find(media1 => media1.Id == searchMedia.Id && media1.Server == searchMedia.Server);
+                                var media = mediaList.MediaList.Find(listed => listed.Id == searchMedia.Id && listed.Server == searchMedia.Server);
                                 if (media == null)
                                     mediaList.MediaList.Add(searchMedia);
                             }

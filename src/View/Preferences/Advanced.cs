@@ -76,20 +76,20 @@ namespace BelveVo.View.Preferences
         private void SaveAdvancedPage()
         {
             //Folder change
-            var favFolder = txtBoxFolderLocation.Text;
+            var newFolder = txtBoxFolderLocation.Text;
             bool isMoved = false;
             // An empty box skips the folder move, but the other settings are still saved.
-            if (!String.IsNullOrEmpty(favFolder))
+            if (!String.IsNullOrEmpty(newFolder))
             {
                 // Paths that differ only in letter case count as the same folder and trigger no
                 // move.
-                if (!favFolder.Equals(SettingsPreferences.Folder, StringComparison.CurrentCultureIgnoreCase))
+                if (!newFolder.Equals(SettingsPreferences.Folder, StringComparison.CurrentCultureIgnoreCase))
                 {
-                    if(MessageBox.Show("This will move SkyPath folder and all the files inside from its current location to "+favFolder, "Please confirm", MessageBoxButtons.OKCancel) == DialogResult.OK)
+                    if(MessageBox.Show("This will move SkyPath folder and all the files inside from its current location to "+newFolder, "Please confirm", MessageBoxButtons.OKCancel) == DialogResult.OK)
                     {
                         isMoved = true;
                         SyncManager.SyncStop();
-                        if (!FileManager.MoveFolder(favFolder)) {
+                        if (!FileManager.MoveFolder(newFolder)) {
                             // On failure the box goes back to the current folder, so the next Save
                             // compares equal and does not ask again.
                             txtBoxFolderLocation.Text = SettingsPreferences.Folder;

@@ -31,12 +31,12 @@ namespace BelveVo.View.Uploader
             remove
             {
                 Action snapshot;
-                Action value1;
+                Action remaining;
                 do
                 {
                     snapshot = ThumbnailChecked;
-                    value1 = (Action) Delegate.Remove(snapshot, value);
-                } while (snapshot != Interlocked.CompareExchange(ref ThumbnailChecked, value1, snapshot));
+                    remaining = (Action) Delegate.Remove(snapshot, value);
+                } while (snapshot != Interlocked.CompareExchange(ref ThumbnailChecked, remaining, snapshot));
             }
         }
 

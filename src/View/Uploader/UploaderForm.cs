@@ -49,7 +49,7 @@ namespace BelveVo.View.Uploader
       OnLibraryComboBoxOpening(this, EventArgs.Empty);
       libraryComboBox.SelectedIndex = 0;
       // Subscribed after setup, so building the form raises no size change.
-      imageSizeTrackBack.ValueChanged += OnImageSizeChanged;
+      imageSizeTrackBar.ValueChanged += OnImageSizeChanged;
     }
 
     protected override void OnActivated(EventArgs e)
@@ -268,7 +268,7 @@ namespace BelveVo.View.Uploader
     public string LinkFormat
     {
       // The track bar value indexes linkFormats directly, so its range must stay within 0 to 4.
-      get { return linkFormats[imageSizeTrackBack.Value]; }
+      get { return linkFormats[imageSizeTrackBar.Value]; }
     }
 
     public string LinkType
@@ -333,7 +333,7 @@ namespace BelveVo.View.Uploader
       // Repainted by hand because these panels draw themselves and are not fully redrawn by a
       // resize.
       thumbnailsPanel.Invalidate(true);
-      imageSizeTrackBack.Invalidate(true);
+      imageSizeTrackBar.Invalidate(true);
       filesTextBoxPanel.Invalidate(true);
     }
 
@@ -450,7 +450,7 @@ namespace BelveVo.View.Uploader
 
     private void InitializeComponent()
     {
-      this.imageSizeTrackBack = new BelveVo.View.Uploader.CustomTrackBar();
+      this.imageSizeTrackBar = new BelveVo.View.Uploader.CustomTrackBar();
       this.progressBar = new BelveVo.View.Uploader.CustomProgressBar();
       this.filesTextBoxPanel = new BelveVo.View.Uploader.CustomPanel();
       this.filesTextBox = new System.Windows.Forms.RichTextBox();
@@ -494,7 +494,7 @@ namespace BelveVo.View.Uploader
       this.panel4 = new System.Windows.Forms.Panel();
       this.uploadToLabel = new System.Windows.Forms.Label();
       this.separationPanel = new System.Windows.Forms.Panel();
-      ((System.ComponentModel.ISupportInitialize)(this.imageSizeTrackBack)).BeginInit();
+      ((System.ComponentModel.ISupportInitialize)(this.imageSizeTrackBar)).BeginInit();
       this.filesTextBoxPanel.SuspendLayout();
       this.dropPanel.SuspendLayout();
       this.dropBorderPanel.SuspendLayout();
@@ -517,13 +517,13 @@ namespace BelveVo.View.Uploader
       this.panel4.SuspendLayout();
       this.SuspendLayout();
       // 
-      // imageSizeTrackBack
+      // imageSizeTrackBar
       // 
-      this.imageSizeTrackBack.Dock = System.Windows.Forms.DockStyle.Bottom;
-      this.imageSizeTrackBack.Location = new System.Drawing.Point(0, 31);
-      this.imageSizeTrackBack.Name = "imageSizeTrackBack";
-      this.imageSizeTrackBack.Size = new System.Drawing.Size(380, 45);
-      this.imageSizeTrackBack.TabIndex = 4;
+      this.imageSizeTrackBar.Dock = System.Windows.Forms.DockStyle.Bottom;
+      this.imageSizeTrackBar.Location = new System.Drawing.Point(0, 31);
+      this.imageSizeTrackBar.Name = "imageSizeTrackBar";
+      this.imageSizeTrackBar.Size = new System.Drawing.Size(380, 45);
+      this.imageSizeTrackBar.TabIndex = 4;
       // 
       // progressBar
       // 
@@ -676,7 +676,7 @@ namespace BelveVo.View.Uploader
       // imageSizePanel
       // 
       this.imageSizePanel.Controls.Add(this.imageSizeLabel);
-      this.imageSizePanel.Controls.Add(this.imageSizeTrackBack);
+      this.imageSizePanel.Controls.Add(this.imageSizeTrackBar);
       this.imageSizePanel.Dock = System.Windows.Forms.DockStyle.Bottom;
       this.imageSizePanel.Location = new System.Drawing.Point(10, 120);
       this.imageSizePanel.Name = "imageSizePanel";
@@ -1061,7 +1061,7 @@ namespace BelveVo.View.Uploader
       this.Padding = new System.Windows.Forms.Padding(10);
       this.Text = "Uploader";
       this.Resize += new System.EventHandler(this.OnFormResized);
-      ((System.ComponentModel.ISupportInitialize)(this.imageSizeTrackBack)).EndInit();
+      ((System.ComponentModel.ISupportInitialize)(this.imageSizeTrackBar)).EndInit();
       this.filesTextBoxPanel.ResumeLayout(false);
       this.dropPanel.ResumeLayout(false);
       this.dropBorderPanel.ResumeLayout(false);
@@ -1111,7 +1111,7 @@ namespace BelveVo.View.Uploader
     private System.Windows.Forms.Button myAccountButton;
     private System.Windows.Forms.Panel imageSizePanel;
     private System.Windows.Forms.Label imageSizeLabel;
-    private CustomTrackBar imageSizeTrackBack;
+    private CustomTrackBar imageSizeTrackBar;
     private System.Windows.Forms.Label thumbnailsLabel;
     private System.Windows.Forms.FlowLayoutPanel thumbnailsPanel;
     private System.Windows.Forms.Panel imageThumbnailsPanel;

@@ -18,7 +18,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
 		/// <summary>
 		/// True while any request is running; Pulse uses it to allow one request at a time.
 		/// </summary>
-		internal bool _processing
+		internal bool IsProcessing
 		{
 			get { return _runningRequests != null ? _runningRequests.Count > 0 : false; }
 		}
@@ -95,7 +95,7 @@ namespace BelveVo.Controller.SynoRiaService.Requests
 			{
 				// Starts at most one request, and only while none is running, so requests run one
 				// at a time. The nested lock taken by Dequeue is re-entrant on this thread.
-				if (!_processing && _requests.Count > 0 && !Services.SyncManager.IsStoped)
+				if (!IsProcessing && _requests.Count > 0 && !Services.SyncManager.IsStoped)
 				{
 					ServerRequest r;
 					r = Dequeue();
