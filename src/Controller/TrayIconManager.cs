@@ -189,7 +189,7 @@ namespace BelveVo.Controller
 			string fullFileName = FileManager.GetFullName(mi.Text);
 			DirectoryInfo di = fullFileName == null ? null : new FileInfo(fullFileName).Directory;
 
-			if (fullFileName == null || di == null)
+			if (di == null)
 				return;
 			
 			SkyPathApplicationContext.Open(di.FullName);
